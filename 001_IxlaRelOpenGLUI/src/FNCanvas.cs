@@ -2218,7 +2218,7 @@ namespace IxlaRel.OpenGL.UI
 					}
 					else
 					{
-						recognizer.Direction = (vertDist > 0) ? FNSwipeDirection.Bottom : FNSwipeDirection.Top;
+						recognizer.Direction = (vertDist > 0) ? FNSwipeDirection.Down : FNSwipeDirection.Up;
 					}
 
 					recognizer.FireRecognized();

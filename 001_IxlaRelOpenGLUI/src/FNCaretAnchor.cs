@@ -29,7 +29,7 @@ namespace IxlaRel.OpenGL.UI
       {
         visibleTimer = new FNTimer(visibleTimeSeconds, HandleVisibleTimer);
       }
-      new FNPanGestureRecognizer(this);
+      new FNPanGestureRecognizer(this, null);
     }
     #endregion
 

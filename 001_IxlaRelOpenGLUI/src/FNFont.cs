@@ -663,7 +663,7 @@ namespace IxlaRel.OpenGL.UI
 					// FreeType setting.
 					if (Atlas.Depth == 3)
 					{
-						FreeType.SetLcdFilter(FTLcdFilter.LIGHT);
+						FTLibrary.SetLcdFilter(FTLcdFilter.LIGHT);
 						flags = FTLoad.TARGET_LCD;
 					}
 
@@ -693,7 +693,7 @@ namespace IxlaRel.OpenGL.UI
 				FTLoad target = FTLoad.RENDER | (Hinting ? FTLoad.FORCE_AUTOHINT : FTLoad.NO_AUTOHINT | FTLoad.NO_HINTING);
 				if (Atlas.Depth == 3)
 				{
-					FreeType.SetLcdFilter(FTLcdFilter.LIGHT);
+					FTLibrary.SetLcdFilter(FTLcdFilter.LIGHT);
 					flags = FTLoad.TARGET_LCD;
 				}
 

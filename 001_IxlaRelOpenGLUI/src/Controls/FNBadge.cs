@@ -1,9 +1,6 @@
 using System.Drawing;
 
-using IxlaRel.OpenGL.Resources;
 using IxlaRel.OpenGL.Res;
-using IxlaRel.OpenGL.Res.Types;
-using IxlaRel.OpenGL.UI.Input;
 
 namespace IxlaRel.OpenGL.UI.Controls
 {

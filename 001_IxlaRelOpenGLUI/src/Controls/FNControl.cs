@@ -10,8 +10,6 @@ using IxlaRel.OpenGL.UI.Settings;
 
 namespace IxlaRel.OpenGL.UI.Controls
 {
-    public delegate void InputEventHandler(FNControl control, InputEventArgs e);
-    
     public class FNControl : IDisposable
     {
 		public static int DefaultMaxTouchDistance = FNCanvas.Scale(10);
@@ -1018,6 +1016,7 @@ namespace IxlaRel.OpenGL.UI.Controls
             get { return defaultFocusControl; }
             set
             {
+                defaultFocusControl = value;
             }
         }
 

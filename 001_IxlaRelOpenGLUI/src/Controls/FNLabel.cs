@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 
-using IxlaRel.OpenGL.OpenGL;
 using IxlaRel.OpenGL.UI.Automation;
 
 namespace IxlaRel.OpenGL.UI.Controls

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-using IxlaRel.OpenGL.Input;
-using IxlaRel.OpenGL.OpenGL;
 using IxlaRel.OpenGL.UI.Automation;
 
 namespace IxlaRel.OpenGL.UI.Controls
@@ -222,7 +220,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
         public override void HandleKeyInput(FNKeyInput input)
         {
-	        if (input.Modifiers == FNModifiers.None)
+	        if (input.Modifiers == FNKeyModifiers.None)
 	        {
 		        switch (input.Key)
 		        {
@@ -314,8 +312,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 		public void HandlePan(object sender, EventArgs e)
 		{
-			// The Began update is skipped, so movement counts only from later updates.
-			if (panRecognizer.State != FNGestureState.Began)
+			// The Started update is skipped, so movement counts only from later updates.
+			if (panRecognizer.State != FNGestureState.Started)
 			{
 				float delta = panRecognizer.CurrentLocation.Y - panRecognizer.PreviousLocation.Y;
 				// The content follows the finger. Pixels are turned into a fraction of the whole

@@ -184,15 +184,15 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 					// A bar item uses the bar color and keeps the bar text color set by the menu
 					// bar; popup items switch text color with selection.
-					BackgroundColor = selected ? DefaultSelectedBackgroundColor : ((menu as FNMenuBar) != null ? DefaultBarBackgroundColor : DefaultPopupBackgroundColor);
+					BackgroundColor = selected ? FNMenu.DefaultSelectedBackgroundColor : ((menu as FNMenuBar) != null ? FNMenu.DefaultBarBackgroundColor : FNMenu.DefaultPopupBackgroundColor);
 					if ((menu as FNMenuBar) == null)
-						TextColor = (selected ? DefaultPopupSelectedTextColor : DefaultPopupTextColor);
+						TextColor = (selected ? FNMenu.DefaultPopupSelectedTextColor : FNMenu.DefaultPopupTextColor);
 
 					if (showIcon)
 					{
 						// Find the icon rectangle
 						iconRect.Frame = new Rectangle(0, 0, DefaultIconWidth, Height);
-						iconRect.Color = selected ? DefaultSelectedBackgroundColor : DefaultIconBackgroundColor;
+						iconRect.Color = selected ? FNMenu.DefaultSelectedBackgroundColor : FNMenu.DefaultIconBackgroundColor;
 
 						// Set the icon image and location
 						iconImage.Image = (enabled ? normalIcon : disabledIcon);

@@ -77,20 +77,20 @@ namespace IxlaRel.OpenGL.UI.Controls
 				switch (keyboardType)
 				{
 					case FNTextInputKeyboardType.Number:
-						type = InputTypes.ClassNumber;
+						type = Android.Text.InputTypes.ClassNumber;
 						if (inputType == FNTextInputType.SignedInt)
-							type |= InputTypes.NumberFlagSigned;
+							type |= Android.Text.InputTypes.NumberFlagSigned;
 						if (password)
-							type |= InputTypes.NumberVariationPassword;
+							type |= Android.Text.InputTypes.NumberVariationPassword;
 						break;
 					default:
-						type = InputTypes.ClassText | InputTypes.TextFlagNoSuggestions;
+						type = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagNoSuggestions;
 						if (keyboardType == FNTextInputKeyboardType.Email)
-							type |= InputTypes.TextVariationEmailAddress;
+							type |= Android.Text.InputTypes.TextVariationEmailAddress;
 						if (MultiLine)
-							type |= InputTypes.TextFlagMultiLine;
+							type |= Android.Text.InputTypes.TextFlagMultiLine;
 						if (password)
-							type |= InputTypes.TextVariationPassword;
+							type |= Android.Text.InputTypes.TextVariationPassword;
 						break;
 				}
 				return type;
@@ -265,13 +265,13 @@ namespace IxlaRel.OpenGL.UI.Controls
 		public void Cut(int min, int max)
 		{
 			// The clip has no label and holds the plain text of the range.
-			SetPrimaryClip(ClipData.NewPlainText((string)null, editableText.SubSequence(min, max)));
+			SetPrimaryClip(ClipData.NewPlainText((string)null, Java.Lang.ICharSequenceExtensions.SubSequence(editableText, min, max)));
 			editableText.Delete(min, max);
 		}
 
 		public void Copy(int min, int max)
 		{
-			SetPrimaryClip(ClipData.NewPlainText((string)null, editableText.SubSequence(min, max)));
+			SetPrimaryClip(ClipData.NewPlainText((string)null, Java.Lang.ICharSequenceExtensions.SubSequence(editableText, min, max)));
 		}
 
 		public void Paste(int min, int max)

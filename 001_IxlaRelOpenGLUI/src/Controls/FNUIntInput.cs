@@ -1,5 +1,4 @@
 using IxlaRel.OpenGL.Res;
-using IxlaRel.OpenGL.Resources;
 
 namespace IxlaRel.OpenGL.UI.Controls
 {

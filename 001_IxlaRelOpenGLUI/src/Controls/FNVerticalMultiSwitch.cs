@@ -2,11 +2,7 @@ using System;
 using System.Linq;
 using System.Drawing;
 
-using IxlaRel.OpenGL.Resources;
 using IxlaRel.OpenGL.Res;
-using IxlaRel.OpenGL.Res.Types;
-using IxlaRel.OpenGL.UI.Input;
-using IxlaRel.OpenGL.UI.Menus;
 using IxlaRel.OpenGL.UI.Automation;
 
 namespace IxlaRel.OpenGL.UI.Controls

@@ -1,0 +1,20 @@
+// Stand-in for Mono.Android's Java.Lang.Object: the base of every Java-bound type (no JVM behind it).
+using System;
+
+namespace Java.Lang
+{
+	public partial class Object : IDisposable
+	{
+		public IntPtr Handle { get; protected set; }
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+		}
+	}
+}
