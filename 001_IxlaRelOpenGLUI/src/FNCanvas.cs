@@ -2629,7 +2629,7 @@ namespace IxlaRel.OpenGL.UI
 					{
 						if (menuBar != null)
 						{
-							var chr = (char)e.KeyCode;
+							var chr = (char)('A' + (e.KeyCode - Keycode.A));
 							foreach (var item in menuBar.Items)
 							{
 								if (item.QuickAccessChar == chr)

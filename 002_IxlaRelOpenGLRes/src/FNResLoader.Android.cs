@@ -135,10 +135,10 @@ namespace IxlaRel.OpenGL.Res
 
 		public override FNBitmap GetAssetImageInternal(string fileName)
 		{
-			// Names without an extension default to PNG.
-			if (!Path.HasExtension(fileName))
-				fileName = Path.ChangeExtension(fileName, "png");
-			using (Stream stream = OpenAsset(Path.Combine("Images", fileName)))
+			// Names without an extension default to PNG; the bitmap keeps the requested name,
+			// the key its cache entry is found by.
+			string path = Path.HasExtension(fileName) ? fileName : Path.ChangeExtension(fileName, "png");
+			using (Stream stream = OpenAsset(Path.Combine("Images", path)))
 				return new FNBitmap(BitmapFactory.DecodeStream(stream), fileName);
 		}
 

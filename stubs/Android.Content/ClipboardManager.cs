@@ -1,10 +1,12 @@
-// Stand-in for Mono.Android's Android.Content.ClipboardManager: the device clipboard.
+// Stand-in for Mono.Android's Android.Content.ClipboardManager: the device clipboard, one clip shared by the whole app.
 namespace Android.Content
 {
-	public partial class ClipboardManager : Java.Lang.Object
+	public partial class ClipboardManager : Android.Text.ClipboardManager
 	{
 		internal ClipboardManager()
 		{
 		}
+
+		public virtual ClipData PrimaryClip { get; set; }
 	}
 }

@@ -103,6 +103,11 @@ namespace IxlaRel.OpenGL.UI.Controls
 						underline.Dispose();
 						underline = null;
 					}
+					if (quickAccessCharIndex != -1 && quickAccessCharIndex + 1 < fullText.Length)
+					{
+						quickAccessChar = char.ToUpper(fullText[quickAccessCharIndex + 1]);
+						underline = new FNRectangle(0, TextColor);
+					}
 					// The '&' is dropped from the shown text, so the index now points at the
 					// letter that followed it.
 					base.Text = (quickAccessCharIndex != -1) ? fullText.Substring(0, quickAccessCharIndex) + fullText.Substring(quickAccessCharIndex+1) : fullText;

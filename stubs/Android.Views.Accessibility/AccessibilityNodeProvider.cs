@@ -1,0 +1,21 @@
+// Stand-in for Mono.Android's Android.Views.Accessibility.AccessibilityNodeProvider: lets a view describe a tree of virtual nodes itself.
+using Android.OS;
+
+namespace Android.Views.Accessibility
+{
+	public class AccessibilityNodeProvider : Java.Lang.Object
+	{
+		/// <summary>The id that stands for the host view itself.</summary>
+		public const int HostViewId = -1;
+
+		public virtual AccessibilityNodeInfo CreateAccessibilityNodeInfo(int virtualViewId)
+		{
+			return null;
+		}
+
+		public virtual bool PerformAction(int virtualViewId, Action action, Bundle arguments)
+		{
+			return false;
+		}
+	}
+}

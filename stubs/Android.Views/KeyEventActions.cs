@@ -1,0 +1,10 @@
+// Stand-in for Mono.Android's Android.Views.KeyEventActions (real values).
+namespace Android.Views
+{
+	public enum KeyEventActions
+	{
+		Down = 0,
+		Up = 1,
+		Multiple = 2
+	}
+}

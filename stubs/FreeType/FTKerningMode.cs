@@ -1,0 +1,10 @@
+// Stand-in for the FreeType binding's FTKerningMode: FT_Kerning_Mode.
+namespace FreeType
+{
+	public enum FTKerningMode : uint
+	{
+		DEFAULT = 0,
+		UNFITTED = 1,
+		UNSCALED = 2
+	}
+}
