@@ -130,6 +130,8 @@ namespace IxlaRel.OpenGL.UI
 			FNShader.Pause();
 			FNTexture.Pause();
 			FNFont.Pause();
+
+			Initialize();
 		}
 
 		protected virtual bool Initialize()
@@ -2600,7 +2602,7 @@ namespace IxlaRel.OpenGL.UI
 				case Keycode.PageDown:
 					key = FNKeyCode.PageDown;
 					break;
-				case Keycode.Home:
+				case Keycode.MoveHome:
 					key = FNKeyCode.Home;
 					break;
 				case Keycode.MoveEnd:

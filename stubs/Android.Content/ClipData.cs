@@ -21,22 +21,15 @@ namespace Android.Content
 			{
 				return Text ?? "";
 			}
-
-			public string CoerceToText(Context context)
-			{
-				return Text ?? "";
-			}
 		}
 
 		private readonly List<Item> items = new List<Item>();
 
-		public ClipData(string label, Item item)
+		private ClipData(Item item)
 		{
-			Label = label;
 			items.Add(item);
 		}
 
-		public string Label { get; private set; }
 		public int ItemCount { get { return items.Count; } }
 
 		public Item GetItemAt(int index)
@@ -44,9 +37,12 @@ namespace Android.Content
 			return items[index];
 		}
 
+		/// <summary>
+		/// A clip of one text item; the label (for showing the clip to the user) is not kept, as nothing shows it here.
+		/// </summary>
 		public static ClipData NewPlainText(string label, string text)
 		{
-			return new ClipData(label, new Item(text));
+			return new ClipData(new Item(text));
 		}
 	}
 }

@@ -6,16 +6,11 @@ namespace Android.Text
 	[Flags]
 	public enum SpanTypes
 	{
-		// Start bits (0x30) and end bits (0x03): a mark stays before text inserted at it, a point moves after it.
-		MarkMark = 0x11,
-		MarkPoint = 0x12,
-		PointMark = 0x21,
+		// Start bits (0x30) and end bits (0x03), 1 for a mark and 2 for a point: text inserted at a
+		// mark goes after it, text inserted at a point before it.
+		InclusiveInclusive = 0x12,
+		ExclusiveExclusive = 0x21,
 		PointPoint = 0x22,
-		PointMarkMask = 0x33,
-		InclusiveExclusive = MarkMark,
-		InclusiveInclusive = MarkPoint,
-		ExclusiveExclusive = PointMark,
-		ExclusiveInclusive = PointPoint,
 		Composing = 0x100,
 		Intermediate = 0x200,
 		PriorityShift = 16,

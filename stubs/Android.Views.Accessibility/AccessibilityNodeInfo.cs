@@ -13,11 +13,6 @@ namespace Android.Views.Accessibility
 		private View source;
 		private View parent;
 
-		public static AccessibilityNodeInfo Obtain()
-		{
-			return new AccessibilityNodeInfo();
-		}
-
 		public static AccessibilityNodeInfo Obtain(View source)
 		{
 			var info = new AccessibilityNodeInfo();

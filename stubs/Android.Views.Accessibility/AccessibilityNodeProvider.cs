@@ -1,6 +1,4 @@
 // Stand-in for Mono.Android's Android.Views.Accessibility.AccessibilityNodeProvider: lets a view describe a tree of virtual nodes itself.
-using Android.OS;
-
 namespace Android.Views.Accessibility
 {
 	public class AccessibilityNodeProvider : Java.Lang.Object
@@ -11,11 +9,6 @@ namespace Android.Views.Accessibility
 		public virtual AccessibilityNodeInfo CreateAccessibilityNodeInfo(int virtualViewId)
 		{
 			return null;
-		}
-
-		public virtual bool PerformAction(int virtualViewId, Action action, Bundle arguments)
-		{
-			return false;
 		}
 	}
 }

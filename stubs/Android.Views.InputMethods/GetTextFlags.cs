@@ -6,7 +6,6 @@ namespace Android.Views.InputMethods
 	[Flags]
 	public enum GetTextFlags
 	{
-		None = 0,
 		WithStyles = 1,
 		Monitor = 1
 	}

@@ -6,7 +6,5 @@ namespace Android.Views.InputMethods
 	[Flags]
 	public enum ShowFlags
 	{
-		Implicit = 1,
-		Forced = 2
 	}
 }

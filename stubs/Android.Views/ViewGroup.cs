@@ -13,6 +13,16 @@ namespace Android.Views
 		{
 		}
 
+		public int ChildCount
+		{
+			get { return children.Count; }
+		}
+
+		public View GetChildAt(int index)
+		{
+			return (index >= 0 && index < children.Count) ? children[index] : null;
+		}
+
 		public virtual void AddView(View child)
 		{
 			AddView(child, -1);

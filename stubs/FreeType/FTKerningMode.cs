@@ -3,8 +3,6 @@ namespace FreeType
 {
 	public enum FTKerningMode : uint
 	{
-		DEFAULT = 0,
-		UNFITTED = 1,
-		UNSCALED = 2
+		UNFITTED = 1
 	}
 }

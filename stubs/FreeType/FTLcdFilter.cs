@@ -3,8 +3,6 @@ namespace FreeType
 {
 	public enum FTLcdFilter
 	{
-		NONE = 0,
-		DEFAULT = 1,
 		LIGHT = 2
 	}
 }

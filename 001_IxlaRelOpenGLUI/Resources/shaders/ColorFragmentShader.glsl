@@ -1,0 +1,7 @@
+precision mediump float;
+varying vec4 fragColor;
+
+void main()
+{
+	gl_FragColor = fragColor;
+}

@@ -1,0 +1,6 @@
+varying vec4 fragColor;
+
+void main()
+{
+	gl_FragColor = fragColor;
+}
