@@ -41,12 +41,14 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Reads the canvas's last frame back from GL and writes it as a PNG.
+		/// Draws the canvas and reads the frame back from GL and writes it as a PNG.
 		/// </summary>
 		public static void SaveScreenshot(FNCanvas canvas, string fileName)
 		{
 			int width = canvas.Width, height = canvas.Height;
 			byte[] pixels = new byte[width * height * 4];
+			// A forced draw leaves the frame in the buffer that is read back.
+			canvas.Draw(true);
 			canvas.MakeCurrent();
 			ES20.GL.ReadPixels(0, 0, width, height, ES20.PixelFormat.Rgba, ES20.PixelType.UnsignedByte, pixels);
 			Bitmap bitmap = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
