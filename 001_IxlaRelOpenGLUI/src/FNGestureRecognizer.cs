@@ -288,12 +288,15 @@ namespace IxlaRel.OpenGL.UI
 			// Scales with the canvas, so a fling slows to a stop in about the same share of the
 			// screen on any device.
 			PointF a = new PointF(canvasSize.Width * ACCELERATION_FACTOR, canvasSize.Height * ACCELERATION_FACTOR);
-			// The sign is set against the velocity. A zero velocity keeps a positive acceleration;
-			// the sign test on each tick then stops that axis.
+			// The sign is set against the velocity; an axis with no velocity gets no acceleration.
 			if (v.X > 0)
 				a.X = -a.X;
+			else if (v.X == 0)
+				a.X = 0;
 			if (v.Y > 0)
 				a.Y = -a.Y;
+			else if (v.Y == 0)
+				a.Y = 0;
 			return a;
 		}
 
