@@ -26,22 +26,27 @@ namespace IxlaRel.OpenGL.UI
 		{
 			public static string ColorVertexShader { get { return Read("ColorVertexShader"); } }
 			public static string ColorFragmentShader { get { return Read("ColorFragmentShader"); } }
-			public static string ColorVertexShaderNP { get { return Read("ColorVertexShaderNP"); } }
-			public static string ColorFragmentShaderNP { get { return Read("ColorFragmentShaderNP"); } }
+			public static string ColorVertexShaderNP { get { return WithoutPrecision(ColorVertexShader); } }
+			public static string ColorFragmentShaderNP { get { return WithoutPrecision(ColorFragmentShader); } }
 			public static string ImageVertexShader { get { return Read("ImageVertexShader"); } }
 			public static string ImageFragmentShader { get { return Read("ImageFragmentShader"); } }
-			public static string ImageVertexShaderNP { get { return Read("ImageVertexShaderNP"); } }
-			public static string ImageFragmentShaderNP { get { return Read("ImageFragmentShaderNP"); } }
+			public static string ImageVertexShaderNP { get { return WithoutPrecision(ImageVertexShader); } }
+			public static string ImageFragmentShaderNP { get { return WithoutPrecision(ImageFragmentShader); } }
 			public static string TextVertexShader { get { return Read("TextVertexShader"); } }
 			public static string TextFragmentShader { get { return Read("TextFragmentShader"); } }
-			public static string TextVertexShaderNP { get { return Read("TextVertexShaderNP"); } }
-			public static string TextFragmentShaderNP { get { return Read("TextFragmentShaderNP"); } }
+			public static string TextVertexShaderNP { get { return WithoutPrecision(TextVertexShader); } }
+			public static string TextFragmentShaderNP { get { return WithoutPrecision(TextFragmentShader); } }
 
 			private static string Read(string name)
 			{
 				using (Stream stream = typeof(FNRes).Assembly.GetManifestResourceStream("IxlaRel.OpenGL.UI.Shaders." + name + ".glsl"))
 				using (StreamReader reader = new StreamReader(stream))
 					return reader.ReadToEnd();
+			}
+
+			private static string WithoutPrecision(string source)
+			{
+				return string.Join("\n", Array.FindAll(source.Split('\n'), line => !line.TrimStart().StartsWith("precision ")));
 			}
 		}
 

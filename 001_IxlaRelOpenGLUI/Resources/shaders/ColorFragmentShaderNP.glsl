@@ -1,6 +1,0 @@
-varying vec4 fragColor;
-
-void main()
-{
-	gl_FragColor = fragColor;
-}
