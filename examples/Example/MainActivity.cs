@@ -28,6 +28,8 @@ namespace Example
 			Canvas = new FNCanvas(this);
 			Canvas.Activity = this;
 			SetContentView(Canvas);
+			// Frames run once the surface is ready; OnResume came before it.
+			FNCanvas.CanvasReady += (s, e) => Canvas.StartDrawTimer();
 			Canvas.BackgroundColor = Color.FromArgb(230, 230, 230);
 
 			var fileMenu = new FNMenuItem(Canvas, "fileMenu", "&File");
@@ -40,11 +42,11 @@ namespace Example
 			Canvas.MenuBar = MenuBar;
 
 			int top = FNMenu.DefaultHeight + 20;
-			Label = new FNLabel(Canvas, "label", "Hello from FNCanvas");
+			Label = new FNLabel(Canvas, "label", "Hello from FNCanvas") { TextColor = Color.Black };
 			Label.Frame = new Rectangle(20, top, 360, 40);
 			Canvas.Add(Label);
 
-			TextInput = new FNTextInput(Canvas, "textInput", "Type here");
+			TextInput = new FNTextInput(Canvas, "textInput", "Type here") { TextColor = Color.Black, BackgroundColor = Color.White };
 			TextInput.Frame = new Rectangle(20, top + 50, 360, 40);
 			Canvas.Add(TextInput);
 
@@ -58,6 +60,8 @@ namespace Example
 
 			var red = new FNControl(Canvas, "Red") { BackgroundColor = Color.Red };
 			var blue = new FNControl(Canvas, "Blue") { BackgroundColor = Color.Blue };
+			red.ContainerInfo.Title = "Red";
+			blue.ContainerInfo.Title = "Blue";
 			Tabs = new FNTabContainer(Canvas, "tabs", true, new[] { red, blue });
 			Tabs.Frame = new Rectangle(20, top + 220, 580, 200);
 			Canvas.Add(Tabs);
@@ -77,7 +81,7 @@ namespace Example
 	}
 
 	/// <summary>
-	/// A list of strings, one FNLabel a row.
+	/// A list of strings, one FNStringListRow a row.
 	/// </summary>
 	public class FruitList : FNList
 	{
@@ -93,15 +97,14 @@ namespace Example
 
 		public override FNControl CreateRow()
 		{
-			return new FNLabel(Canvas, "row");
+			return new FNStringListRow(Canvas, "row") { Height = RowHeight };
 		}
 
 		public override void SetRow(FNControl rowControl, int row, bool selected)
 		{
-			var label = (FNLabel)rowControl;
-			label.Text = items[row];
-			label.TextColor = selected ? DefaultSelectedTextColor : DefaultTextColor;
-			label.BackgroundColor = selected ? DefaultSelectedBackgroundColor : DefaultBackgroundColor;
+			var rowLabel = (FNStringListRow)rowControl;
+			rowLabel.Text = items[row];
+			rowLabel.Selected = selected;
 		}
 	}
 }

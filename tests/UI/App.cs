@@ -118,7 +118,7 @@ namespace Tests.UI
 		{
 			control.Frame = frame;
 			Canvas.Add(control);
-			Canvas.Refresh(true);
+			Canvas.Draw();
 			return control;
 		}
 

@@ -20,6 +20,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 			FNBitmap image, FNBitmap pressedImage, FNBitmap disabledImage) :
 			this(canvas, name, control, new FNImageButton(canvas, name + "Button", image, pressedImage, disabledImage))
 		{
+			this.image = image;
+			this.pressedImage = pressedImage;
+			this.disabledImage = disabledImage;
 		}
 
 		/// <summary>
@@ -80,6 +83,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				button.Selected = selected;
 				if (useColors)
 					button.BackgroundColor = !Enabled ? disabledColor : (selected || button.Touching) ? pressedColor : color;
+				else
+					((FNImageButton)button).SetImages(selected ? pressedImage : image, pressedImage, disabledImage);
 
 				// the separator is a vertical line inset from the top and bottom
 				separator.Frame = new Rectangle(0, FNTabContainer.DefaultSeparatorHeight,
@@ -180,6 +185,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 		protected Color color;
 		protected Color pressedColor;
 		protected Color disabledColor;
+		protected FNBitmap image;
+		protected FNBitmap pressedImage;
+		protected FNBitmap disabledImage;
 
 		#endregion
 
