@@ -2578,7 +2578,7 @@ namespace IxlaRel.OpenGL.UI
 			switch (e.KeyCode)
 			{
 				case Keycode.Del:
-					key = FNKeyCode.Delete;
+					key = FNKeyCode.Back;		// Android's Del is backspace
 					break;
 
 				case Keycode.Back:

@@ -779,10 +779,10 @@ namespace IxlaRel.OpenGL.UI
 							FTVector kerning;
 							whichFace.GetKerning(cachedindex, charIndex, FTKerningMode.UNFITTED, out kerning);
 							if (kerning.x != 0)
-								glyph.kernings[seconGlyph.unicode] = new FNFontKerning(seconGlyph.unicode, (float)kerning.x / 64.0f / 64.0f);
+								glyph.kernings[seconGlyph.unicode] = new FNFontKerning(seconGlyph.unicode, (float)kerning.x / 64.0f);
 							whichFace.GetKerning(charIndex, cachedindex, FTKerningMode.UNFITTED, out kerning);
 							if (kerning.x != 0)
-								seconGlyph.kernings[glyph.unicode] = new FNFontKerning(glyph.unicode, (float)kerning.x / 64.0f / 64.0f);
+								seconGlyph.kernings[glyph.unicode] = new FNFontKerning(glyph.unicode, (float)kerning.x / 64.0f);
 						}
 					}
 				}

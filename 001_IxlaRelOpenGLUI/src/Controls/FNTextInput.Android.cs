@@ -520,7 +520,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 		private void FinishBatchEdit(InputMethodState ims)
 		{
 			// Runs at nesting 0, so SendUpdateSelection here reaches the IME.
-			bool result = UpdateSelectionAndCaret();
+			UpdateSelectionAndCaret();
 
 			FNAndroidUtils.LogDebug(false, TAG_AND, "FinishBatchEdit " + FNAndroidUtils.DumpCharSeq(editableText));
 
@@ -529,10 +529,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 				ReportExtractedText();
 			}
 
-			if (result)
-			{
-				SendUpdateSelection();
-			}
+			SendUpdateSelection();
 		}
 
 		#endregion
