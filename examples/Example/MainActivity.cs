@@ -73,6 +73,12 @@ namespace Example
 			Canvas.Resume();
 		}
 
+		public override void OnBackPressed()
+		{
+			if (!Canvas.HandleBackButtonTapped())
+				base.OnBackPressed();
+		}
+
 		protected override void OnPause()
 		{
 			Canvas.Pause();

@@ -24,6 +24,26 @@ namespace Android.App
 			Looper.MainLooper.Quit();
 		}
 
+		/// <summary>Gives a key to the window's views; a Back key that none of them takes goes to OnBackPressed.</summary>
+		public virtual bool DispatchKeyEvent(KeyEvent e)
+		{
+			var decor = (ViewGroup)Window.DecorView;
+			for (int i = 0; i < decor.ChildCount; i++)
+				if (decor.GetChildAt(i).DispatchKeyEvent(e))
+					return true;
+			if (e.KeyCode != Keycode.Back)
+				return false;
+			if (e.Action == KeyEventActions.Up)
+				OnBackPressed();
+			return true;
+		}
+
+		/// <summary>The back button: ends the activity unless the app takes it.</summary>
+		public virtual void OnBackPressed()
+		{
+			Finish();
+		}
+
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}

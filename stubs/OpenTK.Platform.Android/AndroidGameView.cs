@@ -276,7 +276,12 @@ namespace OpenTK.Platform.Android
 				| (e.Control ? MetaKeyStates.CtrlOn | MetaKeyStates.CtrlLeftOn : MetaKeyStates.None);
 			var ev = new KeyEvent(keyDownTime, now, action, code, (action == KeyEventActions.Down) ? keyRepeat : 0, meta);
 			if (!DispatchKeyEventPreIme(ev))
-				DispatchKeyEvent(ev);
+			{
+				if (Context is global::Android.App.Activity activity)
+					activity.DispatchKeyEvent(ev);
+				else
+					DispatchKeyEvent(ev);
+			}
 		}
 
 		private static Keycode ToKeycode(Key key)

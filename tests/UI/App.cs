@@ -151,11 +151,11 @@ namespace Tests.UI
 				Touch(MotionEventActions.Up, to.X, to.Y, 1000);
 		}
 
-		/// <summary>Presses and releases a key on the canvas as the window would.</summary>
+		/// <summary>Presses and releases a key in the activity as the window would.</summary>
 		public static void Key(Keycode code, MetaKeyStates meta = 0)
 		{
-			Canvas.DispatchKeyEvent(new KeyEvent(clock, clock, KeyEventActions.Down, code, 0, meta));
-			Canvas.DispatchKeyEvent(new KeyEvent(clock, clock + 10, KeyEventActions.Up, code, 0, meta));
+			Activity.DispatchKeyEvent(new KeyEvent(clock, clock, KeyEventActions.Down, code, 0, meta));
+			Activity.DispatchKeyEvent(new KeyEvent(clock, clock + 10, KeyEventActions.Up, code, 0, meta));
 			clock += 20;
 		}
 
