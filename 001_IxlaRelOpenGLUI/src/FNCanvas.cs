@@ -1889,6 +1889,7 @@ namespace IxlaRel.OpenGL.UI
 			if (IsLoaded)
 			{
 				MakeCurrent();
+				FNShader.InvalidateContext(this);
 
 				FNLogger.Info("FNCanvas.RecreateContext: deallocate all arrays");
 				FNArrays.InvalidateContext();
