@@ -138,9 +138,11 @@ namespace Android.Views
 			info.SetBoundsInScreen(new Rect(x, y, x + Width, y + Height));
 			if (Parent is View parent)
 				info.SetParent(parent);
+			// Only visible children are given to services.
 			if (this is ViewGroup group)
 				for (int i = 0; i < group.ChildCount; i++)
-					info.AddChild(group.GetChildAt(i));
+					if (group.GetChildAt(i).Visibility == ViewStates.Visible)
+						info.AddChild(group.GetChildAt(i));
 		}
 
 		internal virtual bool PerformAccessibilityActionInternal(Action action, Bundle arguments)
