@@ -91,6 +91,8 @@ namespace Tests.UI
 				finally
 				{
 					Canvas.HideAllModals();
+					Canvas.CompleteAllAnimations();
+					Canvas.FocusControl = null;
 					while (Canvas.ClientControl.Controls.Count > count)
 						Canvas.Remove(Canvas.ClientControl.Controls[count]);
 					Pump(50);

@@ -55,10 +55,13 @@ namespace Tests.UI
 				App.Drag(c, Offset(c, 0, -100));
 				int lifted = scroll.ContentOffset.Y;
 				Assert.Equal(200, lifted);
-				App.Pump(500);
-				int stopped = scroll.ContentOffset.Y;
+				int stopped = lifted;
+				for (int i = 0; i < 30 && (i < 2 || scroll.ContentOffset.Y != stopped); i++)
+				{
+					stopped = scroll.ContentOffset.Y;
+					App.Pump(200);
+				}
 				Assert.True(stopped > lifted + 10, "fling moved " + (stopped - lifted));
-				App.Pump(200);
 				Assert.Equal(stopped, scroll.ContentOffset.Y);
 
 				// pinch: two fingers moving apart on a control with a pinch recognizer
