@@ -271,7 +271,11 @@ namespace OpenTK.Platform.Android
 				if (keyRepeat == 0)
 					keyDownTime = now;
 			}
-			var meta = (e.Shift ? MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn : MetaKeyStates.None)
+			// The window's own modifier state is not always reported, so held modifier keys are tracked too.
+			var held = MetaOf(code);
+			if (held != MetaKeyStates.None)
+				heldMeta = (action == KeyEventActions.Down) ? heldMeta | held : heldMeta & ~held;
+			var meta = heldMeta | (e.Shift ? MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn : MetaKeyStates.None)
 				| (e.Alt ? MetaKeyStates.AltOn | MetaKeyStates.AltLeftOn : MetaKeyStates.None)
 				| (e.Control ? MetaKeyStates.CtrlOn | MetaKeyStates.CtrlLeftOn : MetaKeyStates.None);
 			var ev = new KeyEvent(keyDownTime, now, action, code, (action == KeyEventActions.Down) ? keyRepeat : 0, meta);
@@ -284,7 +288,20 @@ namespace OpenTK.Platform.Android
 			}
 		}
 
-		private static Keycode ToKeycode(Key key)
+		private MetaKeyStates heldMeta;
+
+		private static MetaKeyStates MetaOf(Keycode code)
+		{
+			switch (code)
+			{
+				case Keycode.ShiftLeft: case Keycode.ShiftRight: return MetaKeyStates.ShiftOn | MetaKeyStates.ShiftLeftOn;
+				case Keycode.AltLeft: case Keycode.AltRight: return MetaKeyStates.AltOn | MetaKeyStates.AltLeftOn;
+				case Keycode.CtrlLeft: case Keycode.CtrlRight: return MetaKeyStates.CtrlOn | MetaKeyStates.CtrlLeftOn;
+				default: return MetaKeyStates.None;
+			}
+		}
+
+				private static Keycode ToKeycode(Key key)
 		{
 			if (key >= Key.A && key <= Key.Z)
 				return Keycode.A + (key - Key.A);
