@@ -31,14 +31,6 @@ namespace Tests.UI
 			return null;
 		}
 
-		/// <summary>Adds a control and draws a frame, which lays it out.</summary>
-		private static T Add<T>(T control, Rectangle frame) where T : FNControl
-		{
-			App.Add(control, frame);
-			App.Canvas.Draw();
-			return control;
-		}
-
 		/// <summary>A tap whose effects come with the lift (the single-tap confirmation is not waited for).</summary>
 		private static void Tap(Point p)
 		{
@@ -54,7 +46,7 @@ namespace Tests.UI
 		private static string[] ShownRows(FNList list) =>
 			list.RowControls.TakeWhile(r => r.Visible).Select(r => ((FNStringListRow)r).Text).ToArray();
 
-		/// <summary>A list of strings in FNStringListRows (the example's FruitList rows are labels, which take no touches).</summary>
+		/// <summary>A list of strings in FNStringListRows.</summary>
 		private class StringList : FNList
 		{
 			private readonly string[] items;
@@ -82,7 +74,7 @@ namespace Tests.UI
 			App.Run(canvas =>
 			{
 				string[] items = Enumerable.Range(0, 20).Select(i => "Item " + i).ToArray();
-				var list = Add(new StringList(canvas, items), new Rectangle(20, 20, 200, 200));
+				var list = App.Add(new StringList(canvas, items), new Rectangle(20, 20, 200, 200));
 				// 180 px of rows at 40 px: four whole rows and a part of the fifth.
 				Assert.Equal(items.Take(5), ShownRows(list));
 
@@ -161,7 +153,7 @@ namespace Tests.UI
 				tabs.AddTab(a);
 				tabs.AddTab(b);
 				tabs.SelectedTabIndex = 0;
-				Add(tabs, new Rectangle(20, 20, 400, 200));
+				App.Add(tabs, new Rectangle(20, 20, 400, 200));
 				Assert.True(a.Visible);
 				Assert.False(b.Visible);
 				Assert.Equal("Blue", tabs.Tabs[1].TitleLabel.Text);
@@ -189,7 +181,7 @@ namespace Tests.UI
 			App.Run(canvas =>
 			{
 				// A tap opens the segment list below the switch; a tap on a segment picks it.
-				var vms = Add(new FNVerticalMultiSwitch(canvas, "vms", new[] { "One", "Two", "Three" }), new Rectangle(20, 20, 100, 40));
+				var vms = App.Add(new FNVerticalMultiSwitch(canvas, "vms", new[] { "One", "Two", "Three" }), new Rectangle(20, 20, 100, 40));
 				int changes = 0;
 				vms.IndexChanged += (s, e) => changes++;
 				Tap(App.Center(vms));
@@ -202,7 +194,7 @@ namespace Tests.UI
 				Assert.Null(canvas.ModalControl);
 
 				// Every type toggles Checked on a tap and shows its checked icon.
-				var box = Add(new FNCheckbox(canvas, "box", "Box"), new Rectangle(20, 100, 200, 40));
+				var box = App.Add(new FNCheckbox(canvas, "box", "Box"), new Rectangle(20, 100, 200, 40));
 				var checkedIcons = new Dictionary<FNCheckboxType, FNBitmap>
 				{
 					{ FNCheckboxType.Check, FNCheckbox.DefaultCheckboxCheck }, { FNCheckboxType.Plus, FNCheckbox.DefaultCheckboxPlus },
@@ -222,7 +214,7 @@ namespace Tests.UI
 					Assert.Same(pair.Key < FNCheckboxType.WhiteCheck ? FNCheckbox.DefaultCheckboxEmpty : FNCheckbox.DefaultCheckboxWhiteEmpty, box.IconImage.Image);
 				}
 
-				var badge = Add(new FNBadge(canvas, "badge", "1"), new Rectangle(300, 20, 0, 0));
+				var badge = App.Add(new FNBadge(canvas, "badge", "1"), new Rectangle(300, 20, 0, 0));
 				int narrow = badge.Width;
 				badge.Text = "12345";
 				badge.Refresh();
@@ -240,7 +232,7 @@ namespace Tests.UI
 				help.LoadXml("<help><section name='intro' title='Intro'><p>Some text here.</p>" +
 					"<a href='https://example.com/x'>Example link</a></section>" +
 					"<section name='more' title='More'><ul><li>One</li><li>Two</li></ul></section></help>");
-				Add(help, new Rectangle(20, 20, 400, 300));
+				App.Add(help, new Rectangle(20, 20, 400, 300));
 				Assert.Equal(new[] { "Intro", "More" }, help.Sections.Select(s => s.Title));
 				Assert.Equal(new[] { "intro", "more" }, help.Sections.Select(s => s.SectionName));
 				Assert.Contains("Some text here.", Find<FNTextBlock>(help.Sections[0], t => t.Text.StartsWith("Some")).Text);
@@ -275,7 +267,7 @@ namespace Tests.UI
 				try
 				{
 					int taps = 0;
-					var under = Add(new FNButton(canvas, "under", "Under"), new Rectangle(20, 300, 100, 40));
+					var under = App.Add(new FNButton(canvas, "under", "Under"), new Rectangle(20, 300, 100, 40));
 					under.Tapped += (s, e) => taps++;
 
 					var dialog = new FNControl(canvas, "dialog", new Rectangle(0, 0, 100, 80), Green);
@@ -347,19 +339,19 @@ namespace Tests.UI
 			App.Run(canvas =>
 			{
 				int taps = 0;
-				var button = Add(new FNButton(canvas, "button", "Press"), new Rectangle(20, 20, 100, 40));
+				var button = App.Add(new FNButton(canvas, "button", "Press"), new Rectangle(20, 20, 100, 40));
 				button.Tapped += (s, e) => taps++;
 				Tap(App.Center(button));
 				Assert.Equal(1, taps);
 
-				var toggle = Add(new FNSwitch(canvas, "switch"), new Rectangle(20, 80, 56, 30));
+				var toggle = App.Add(new FNSwitch(canvas, "switch"), new Rectangle(20, 80, 56, 30));
 				Tap(App.Center(toggle));
 				Assert.True(toggle.On);
 				Assert.Equal(FNSwitch.DefaultOnColor, PixelAt(new Point(At(toggle).X + 10, App.Center(toggle).Y)));
 				Tap(App.Center(toggle));
 				Assert.False(toggle.On);
 
-				var slider = Add(new FNSlider(canvas, "slider", true, 0, 100), new Rectangle(20, 130, 230, 30));
+				var slider = App.Add(new FNSlider(canvas, "slider", true, 0, 100), new Rectangle(20, 130, 230, 30));
 				int changed = 0;
 				slider.PositionChanged += (s, e) => changed++;
 				Point at = At(slider);
