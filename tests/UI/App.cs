@@ -37,6 +37,8 @@ namespace Tests.UI
 
 		private static void Launch()
 		{
+			// Timers call back on pool threads while the test runner's threads wait; enough threads keep them on time.
+			ThreadPool.SetMinThreads(16, 16);
 			var started = new ManualResetEventSlim();
 			Exception error = null;
 			var thread = new Thread(() =>

@@ -304,7 +304,7 @@ namespace Tests.UI
 					Assert.True(Find<FNModalOverlay>(canvas.RootControl, o => o.Name == "spinnerOverlay").Visible);
 					Assert.Equal(Placeholder, PixelAt(App.Center(spinner)));
 					var frames = new HashSet<object> { spinner.Image };
-					App.WaitFor(() => { frames.Add(spinner.Image); return frames.Count >= 3; }, 1000);
+					App.WaitFor(() => { frames.Add(spinner.Image); return frames.Count >= 3; }, 5000);
 					Assert.True(frames.Count >= 3);
 					Tap(App.Center(under));
 					Assert.Equal(0, taps);
