@@ -32,7 +32,8 @@ namespace IxlaRel.OpenGL.UI
 			public static string ImageFragmentShader { get { return Read("ImageFragmentShader"); } }
 			public static string ImageVertexShaderNP { get { return WithoutPrecision(ImageVertexShader); } }
 			public static string ImageFragmentShaderNP { get { return WithoutPrecision(ImageFragmentShader); } }
-			public static string TextVertexShader { get { return Read("TextVertexShader"); } }
+			// Text places its glyph quads the way images place theirs.
+			public static string TextVertexShader { get { return ImageVertexShader; } }
 			public static string TextFragmentShader { get { return Read("TextFragmentShader"); } }
 			public static string TextVertexShaderNP { get { return WithoutPrecision(TextVertexShader); } }
 			public static string TextFragmentShaderNP { get { return WithoutPrecision(TextFragmentShader); } }
