@@ -437,7 +437,7 @@ namespace IxlaRel.OpenGL.UI
 			x1 = buffer[index+0].x;
 			y1 = buffer[index+0].y;
 			x2 = buffer[index+1].x;
-			y2 = buffer[index+1].y;
+			y2 = buffer[index+2].y;
 		}
 
 		public uint AddTexCoord(float x, float y)

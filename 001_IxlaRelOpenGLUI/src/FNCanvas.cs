@@ -1823,6 +1823,8 @@ namespace IxlaRel.OpenGL.UI
 				FNTexture.Resume();
 				FNFont.Resume();
 				FNControl.RecontextAll();
+				// frames drawn while they were paused lack images and text
+				IsDirty = true;
 
 				initFlags |= FNInitFlags.Loaded;
 				// CanvasReady fires only once every init flag is set, so both Initialize and load

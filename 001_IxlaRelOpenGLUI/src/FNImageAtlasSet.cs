@@ -198,8 +198,7 @@ namespace IxlaRel.OpenGL.UI
 			public Rectangle Insert(int width, int height)
 			{
 				Rectangle frame = maxRects.Insert(width, height);
-				// a new row is not checked against the block width, so reject what spills over
-				if (frame.IsEmpty || frame.Right > size.Width || frame.Bottom > size.Height)
+				if (frame.IsEmpty)
 					return Rectangle.Empty;
 				NumRegions++;
 				return frame;

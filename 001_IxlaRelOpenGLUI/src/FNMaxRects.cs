@@ -108,6 +108,10 @@ namespace IxlaRel.OpenGL.UI
 	            y = block.Y;
 	        }
 
+	        // The sheet is full for an item that leaves it from here.
+	        if (block.X + width > Size.Width || y + height > Size.Height)
+	            return Rectangle.Empty;
+
 	        // add new row
 	        Row row = new Row(new Size(block.Width, block.Bottom - y)); // the new row
 	        rows.Add(row);

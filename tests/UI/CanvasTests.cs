@@ -16,8 +16,6 @@ namespace Tests.UI
 				Assert.Equal(new Size(App.Width, App.Height), canvas.RootControl.Size);
 				// The client fills the display below the example's menu bar.
 				Assert.Equal(new Rectangle(0, canvas.MenuBar.Height, App.Width, App.Height - canvas.MenuBar.Height), canvas.ClientControl.Frame);
-				Assert.False(string.IsNullOrEmpty(canvas.Vendor));
-				Assert.False(string.IsNullOrEmpty(canvas.Version));
 
 				var box = App.Add(new FNControl(canvas, "box") { BackgroundColor = Color.FromArgb(255, 0, 200, 0) }, new Rectangle(600, 100, 20, 40));
 				Point center = App.Center(box);

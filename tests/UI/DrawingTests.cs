@@ -169,6 +169,15 @@ namespace Tests.UI
 				Assert.NotEqual(to, stopped);
 				Assert.Equal(1, ended);
 				Assert.False(canvas.Animating);
+
+				// fading an image: half its colour over the background, then none
+				var image = App.Add(new FNImage(canvas, "fader", new FNBitmap(new Size(8, 8), Color.Magenta), true), new Rectangle(610, 300, 20, 20));
+				Near(Color.Magenta, At(image, 10, 10));
+				image.Alpha = 0.5f;
+				Near(Color.FromArgb(242, 115, 242), At(image, 10, 10));
+				canvas.Animate(new FNAnimation(0.2f, image, FNAnimationFlags.None, (an, pc) => image.Alpha = 1 - pc));
+				Assert.True(App.WaitFor(() => !canvas.Animating));
+				Near(Color.FromArgb(230, 230, 230), At(image, 10, 10));
 			});
 		}
 
@@ -198,6 +207,8 @@ namespace Tests.UI
 				var border = new FNBorder(painter, 4, Color.Black);
 				var plain = FNArrays.Create(FNShader.ColorShader);
 				plain.AddRect(250, 20, 280, 50, Color.Green);
+				plain.GetRectVertices(0, out float x1, out float y1, out float x2, out float y2);
+				Assert.Equal((250f, 20f, 280f, 50f), (x1, y1, x2, y2));
 
 				// two atlas pages' textures, drawn by one multi-atlas arrays
 				var red = new FNImageAtlasSet(canvas, 16, 4, false);
@@ -274,6 +285,7 @@ namespace Tests.UI
 				Assert.Equal(9, packed.Count);
 				Assert.All(packed, x => Assert.True(new Rectangle(0, 0, 64, 64).Contains(x)));
 				Assert.DoesNotContain(packed, x => packed.Any(y => y != x && y.IntersectsWith(x)));
+				Assert.Equal(Rectangle.Empty, new FNMaxRects(64, 64).Insert(100, 10));
 
 				// texture manager: shared by name, counted; paused it makes no GL calls, resumed it frees what lost its last reference
 				FNTexture.GetInfo(out int textures, out int bytes);
@@ -313,22 +325,30 @@ namespace Tests.UI
 				canvas.Resume();
 				Assert.True(App.WaitFor(() => painter.Draws > draws + 3));
 
+				// the label and the painter's image, as the last frame drawn shows them
 				var label = App.Activity.Label;
-				Rectangle area = new Rectangle(canvas.CanvasLocation(label), label.Size);
-				byte[] before = Snapshot(area);
+				Rectangle area = Rectangle.Union(new Rectangle(canvas.CanvasLocation(label), label.Size), new Rectangle(canvas.CanvasLocation(painter), painter.Size));
+				byte[] before = Snapshot(area), shown = null;
 				Assert.True(before.Distinct().Count() > 4);
+				painter.Paint = m => shown = Read(area);
 
 				// the canvas leaves its window and comes back (as behind a backgrounded activity): its surface and GL context are made anew
 				App.Activity.PerformPause();
 				App.Activity.SetContentView(new View(App.Activity));
 				Assert.False(canvas.IsCurrent);
+				int ready = 0;
+				EventHandler onReady = (s, e) => ready++;
+				FNCanvas.CanvasReady += onReady;
 				App.Activity.SetContentView(canvas);
 				App.Activity.PerformResume();
-				draws = painter.Draws;
-				Assert.True(App.WaitFor(() => painter.Draws > draws + 3));
+				Assert.True(App.WaitFor(() => ready > 0));
+				FNCanvas.CanvasReady -= onReady;
+				// frames come from the draw timer alone, until the canvas is no longer dirty
+				Assert.True(App.WaitFor(() => !canvas.IsDirty));
+				App.Pump(300);
 				Assert.True(canvas.IsCurrent);
-				Assert.Equal(before, Snapshot(area));
-				Near(Color.Magenta, At(painter, 20, 20));
+				Assert.False(canvas.IsDirty);
+				Assert.Equal(before, shown);
 			});
 		}
 
@@ -336,6 +356,12 @@ namespace Tests.UI
 		{
 			App.Canvas.Draw(true);
 			App.Canvas.MakeCurrent();
+			return Read(r);
+		}
+
+		/// <summary>The canvas's pixels in a rect, as drawn so far.</summary>
+		private static byte[] Read(Rectangle r)
+		{
 			var rgba = new byte[r.Width * r.Height * 4];
 			ES20.GL.ReadPixels(r.X, App.Canvas.Height - r.Bottom, r.Width, r.Height, ES20.PixelFormat.Rgba, ES20.PixelType.UnsignedByte, rgba);
 			return rgba;

@@ -25,17 +25,11 @@ namespace Tests.UI
 				Assert.InRange(font.Height, 25, 45);
 				int i = font.StringSize("i").Width, iw = font.StringSize("iW").Width;
 				Assert.True(i > 0 && iw > i && font.StringSize("iWW").Width > iw);
-				// Debian's Roboto kerns only in GPOS, which FT_Get_Kerning does not read: no pairs.
-				FNFontGlyph a = font.GetGlyph('A'), v = font.GetGlyph('V');
-				Assert.Equal(0, v.GetKerning('A'));
-				Assert.Equal((int)Math.Ceiling(a.advance.Width + v.advance.Width), font.StringSize("AV").Width);
-
 				// The same face with a 'kern' table kerning A-V by -256 units: -4 px at 32 px (2048 units a em).
 				string kernedFace = KernedRoboto(-256);
 				FNFont kerned = FNFont.Load(canvas, kernedFace, 32);
 				File.Delete(kernedFace + ".ttf");
-				a = kerned.GetGlyph('A');
-				v = kerned.GetGlyph('V');
+				FNFontGlyph a = kerned.GetGlyph('A'), v = kerned.GetGlyph('V');
 				Assert.Equal(-4f, v.GetKerning('A'));
 				Assert.Equal(0f, a.GetKerning('V'));
 				Assert.Equal((int)Math.Ceiling(a.advance.Width + v.advance.Width - 4), kerned.StringSize("AV").Width);

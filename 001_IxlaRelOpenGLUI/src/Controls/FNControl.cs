@@ -591,6 +591,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 if (newAlpha != alpha)
                 {
                     alpha = newAlpha;
+                    SetNeedsRefresh();
                 }
             }
         }

@@ -265,13 +265,13 @@ namespace IxlaRel.OpenGL.UI.Controls
 		public void Cut(int min, int max)
 		{
 			// The clip has no label and holds the plain text of the range.
-			SetPrimaryClip(ClipData.NewPlainText((string)null, Java.Lang.ICharSequenceExtensions.SubSequence(editableText, min, max)));
+			SetPrimaryClip(ClipData.NewPlainText((string)null, editableText.SubSequence(min, max)));
 			editableText.Delete(min, max);
 		}
 
 		public void Copy(int min, int max)
 		{
-			SetPrimaryClip(ClipData.NewPlainText((string)null, Java.Lang.ICharSequenceExtensions.SubSequence(editableText, min, max)));
+			SetPrimaryClip(ClipData.NewPlainText((string)null, editableText.SubSequence(min, max)));
 		}
 
 		public void Paste(int min, int max)

@@ -1,5 +1,7 @@
-// Stand-in for Mono.Android's Java.Lang.ICharSequenceExtensions: the string-returning form of SubSequence.
-namespace Java.Lang
+// Stand-in for Mono.Android's string-returning form of SubSequence on a char sequence (in Android.Text, which its caller imports).
+using Java.Lang;
+
+namespace Android.Text
 {
 	public static class ICharSequenceExtensions
 	{
