@@ -98,6 +98,7 @@ namespace IxlaRel.OpenGL.UI
 		private int pointerId = -1;
 		private FNPinchGestureRecognizer pinchRecognizer;
 		private FNPanGestureRecognizer panRecognizer;
+		private FNPressAndTapGestureRecognizer pressAndTapRecognizer;
 		private DateTime lastPanOrScale = DateTime.Now;
 		private Activity activity;
 		private bool running = false;
@@ -2037,6 +2038,7 @@ namespace IxlaRel.OpenGL.UI
 			bool result = scaleDetector.OnTouchEvent(e);
 			// The gesture detector always sees the event, even when the scale detector handled it.
 			result = gestureDetector.OnTouchEvent(e) || result;
+			result = HandlePressAndTap(e) || result;
 
 			// After a scroll the detector sends no single tap, so the lift of the tracked pointer
 			// ends the touch here.
@@ -2232,6 +2234,46 @@ namespace IxlaRel.OpenGL.UI
 			}
 
 			return false;
+		}
+
+		/// <summary>
+		/// Press-and-tap: while the tracked pointer is held on a control with the recognizer, another
+		/// pointer goes down and up on that control.
+		/// </summary>
+		private bool HandlePressAndTap(MotionEvent e)
+		{
+			var action = e.ActionMasked;
+			if (action == MotionEventActions.Move)
+				return false;
+			var recognizer = pressAndTapRecognizer;
+			pressAndTapRecognizer = null;
+			int held = e.FindPointerIndex(pointerId);
+			if (held < 0 || held == e.ActionIndex)
+				return false;
+			var location = new Point((int)e.GetX(e.ActionIndex), (int)e.GetY(e.ActionIndex));
+			if (action == MotionEventActions.PointerDown)
+			{
+				var startLocation = new Point((int)e.GetX(held), (int)e.GetY(held));
+				var control = RootControl.HitTest(startLocation, null);
+				while (control != null && control.Recognizers.FindPressAndTap() == null)
+					control = control.Parent;
+				if (control == null || !control.Enabled || !new Rectangle(CanvasLocation(control), control.Size).Contains(location))
+					return false;
+				recognizer = control.Recognizers.FindPressAndTap();
+				recognizer.State = FNGestureState.Started;
+				recognizer.StartLocation = startLocation;
+				recognizer.PreviousLocation = location;
+				recognizer.CurrentLocation = location;
+				pressAndTapRecognizer = recognizer;
+				return true;
+			}
+			if (action != MotionEventActions.PointerUp || recognizer == null || !new Rectangle(CanvasLocation(recognizer.Control), recognizer.Control.Size).Contains(location))
+				return false;
+			recognizer.State = FNGestureState.Ended;
+			recognizer.PreviousLocation = recognizer.CurrentLocation;
+			recognizer.CurrentLocation = location;
+			recognizer.FireRecognized();
+			return true;
 		}
 
 		public void OnLongPress(MotionEvent e)

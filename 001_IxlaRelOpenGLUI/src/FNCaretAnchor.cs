@@ -29,7 +29,7 @@ namespace IxlaRel.OpenGL.UI
       {
         visibleTimer = new FNTimer(visibleTimeSeconds, HandleVisibleTimer);
       }
-      new FNPanGestureRecognizer(this, null);
+      new FNPanGestureRecognizer(this, null, false);
     }
     #endregion
 

@@ -65,6 +65,15 @@ namespace Android.Views
 			}
 		}
 
+		/// <summary>Hands a key to the children in turn (a device gives it to the focused one), then to the group itself.</summary>
+		public override bool DispatchKeyEvent(KeyEvent e)
+		{
+			foreach (var child in children.ToArray())
+				if (child.Visibility == ViewStates.Visible && child.DispatchKeyEvent(e))
+					return true;
+			return base.DispatchKeyEvent(e);
+		}
+
 		public virtual void SetClipChildren(bool clipChildren)
 		{
 			// Nothing is drawn by views on this host, so there is nothing to clip.

@@ -155,6 +155,13 @@ namespace Tests.UI
 				((EditText)input.VirtualView.View).Text = "Ada";
 				Assert.Equal("Ada", input.Text);
 				Assert.Equal(1, edits);
+
+				// keys reach the canvas inside its layout
+				Tap(190, 150);
+				Assert.True(input.HasFocus);
+				foreach (var action in new[] { KeyEventActions.Down, KeyEventActions.Up })
+					canvas.Activity.DispatchKeyEvent(new KeyEvent(clock, clock, action, Keycode.B, 0, 0));
+				Assert.Equal("Adab", input.Text);
 			});
 		}
 

@@ -80,6 +80,22 @@ namespace Tests.UI
 				Assert.Contains(Tuple.Create(FNGestureState.Moved, 180f, 190f), pinches);
 				Assert.Equal(FNGestureState.Ended, pinches[pinches.Count - 1].Item1);
 
+				// press-and-tap: one finger held on the control while a second taps it; a tap off the control is none
+				var pressArea = App.Add(new FNControl(canvas, "pressArea"), new Rectangle(420, 260, 200, 100));
+				var pressTaps = new List<Point>();
+				FNPressAndTapGestureRecognizer pressAndTap = null;
+				pressAndTap = new FNPressAndTapGestureRecognizer(pressArea, (s, e) => pressTaps.Add(pressAndTap.CurrentLocation));
+				c = App.Center(pressArea);
+				foreach (var tap in new[] { Offset(c, 60, 0), Offset(c, 0, 80) })
+				{
+					Fingers(canvas, MotionEventActions.Down, Offset(c, -60, 0));
+					Fingers(canvas, MotionEventActions.PointerDown | (MotionEventActions)(1 << 8), Offset(c, -60, 0), tap);
+					Fingers(canvas, MotionEventActions.PointerUp | (MotionEventActions)(1 << 8), Offset(c, -60, 0), tap);
+					Fingers(canvas, MotionEventActions.Up, Offset(c, -60, 0));
+				}
+				Assert.Equal(new[] { Offset(c, 60, 0) }, pressTaps);
+				Assert.Equal((FNGestureState.Ended, Offset(c, -60, 0)), (pressAndTap.State, pressAndTap.StartLocation));
+
 				// double tap: DoubleTapped, not Tapped, and the control sees a DoubleTap input
 				var target = App.Add(new FNControl(canvas, "doubleTarget"), new Rectangle(20, 120, 120, 80));
 				int singles = 0, doubles = 0;
@@ -136,7 +152,7 @@ namespace Tests.UI
 				// a dialog's default focus control takes the focus when it opens, and back closes it
 				var dialog = new FNControl(canvas, "dialog") { Size = new Size(200, 120), InputTypes = FNInputType.Key | FNInputType.Tab };
 				var first = new FNControl(canvas, "first") { CanFocus = true, Frame = new Rectangle(10, 10, 40, 40) };
-				var cancel = new FNButton(canvas, "cancel", "Cancel") { EscapeHandler = true, CanFocus = true, Frame = new Rectangle(80, 60, 100, 40) };
+				var cancel = new FNButton(canvas, "cancel", "Cancel") { EscapeHandler = true, Frame = new Rectangle(80, 60, 100, 40) };
 				var second = new FNControl(canvas, "second") { CanFocus = true, Frame = new Rectangle(60, 10, 40, 40) };
 				dialog.Add(first);
 				dialog.Add(second);
@@ -189,11 +205,14 @@ namespace Tests.UI
 				// a modal keeps menu shortcuts and Alt letters from the app behind it; Escape taps its escape button
 				var dialog = new FNControl(canvas, "dialog") { Size = new Size(240, 120), InputTypes = FNInputType.Key | FNInputType.Tab };
 				var input = new FNTextInput(canvas, "dialogInput", "") { Frame = new Rectangle(10, 10, 220, 40) };
-				var cancel = new FNButton(canvas, "cancel", "Cancel") { EscapeHandler = true, CanFocus = true, Frame = new Rectangle(10, 70, 100, 40) };
+				var cancel = new FNButton(canvas, "cancel", "Cancel") { EscapeHandler = true, Frame = new Rectangle(10, 70, 100, 40) };
+				var ok = new FNButton(canvas, "ok", "OK") { EnterHandler = true, Frame = new Rectangle(120, 70, 100, 40) };
 				dialog.Add(cancel);
+				dialog.Add(ok);
 				dialog.Add(input);
-				int cancels = 0;
+				int cancels = 0, oks = 0;
 				cancel.Tapped += (s, e) => cancels++;
+				ok.Tapped += (s, e) => oks++;
 				canvas.ShowModal(dialog);
 				App.Key(Keycode.N, MetaKeyStates.CtrlOn | MetaKeyStates.CtrlLeftOn);
 				App.Key(Keycode.F, MetaKeyStates.AltOn | MetaKeyStates.AltLeftOn);
@@ -211,6 +230,13 @@ namespace Tests.UI
 				Assert.True(App.WaitFor(() => !canvas.SoftInput.Visible));
 				Assert.True(canvas.HandleBackButtonTapped());
 				Assert.Equal(2, cancels);
+
+				// from a focused single-line input, Enter taps the enter button and Tab moves on
+				App.Tap(App.Center(input));
+				App.Key(Keycode.Enter);
+				Assert.Equal((2, 1, ""), (cancels, oks, input.Text));
+				App.Key(Keycode.Tab);
+				Assert.Same(cancel, canvas.FocusControl);
 
 				// Invoke on the main thread runs the delegate at once
 				Assert.Equal(7, canvas.Invoke(new Func<int>(() => 7)));

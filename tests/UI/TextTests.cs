@@ -152,6 +152,49 @@ namespace Tests.UI
 				ic.SetSelection(0, 5);
 				ic.PerformContextMenuAction(Android.Resource.Id.Paste);
 				Assert.Equal(("work ", 8), (input.Text, changes));
+				// with only a caret, paste goes in at the caret
+				input.CaretIndex = 2;
+				ic.PerformContextMenuAction(Android.Resource.Id.Paste);
+				Assert.Equal("woworkrk ", input.Text);
+
+				// caret anchors: a tap shows the centre anchor under the caret, and dragging it moves the caret
+				input.Text = "alpha beta gamma";
+				Point TextPoint(int index)
+				{
+					input.CaretIndex = index;
+					Point p = canvas.CanvasLocation(input);
+					return new Point(p.X + input.CaretPoint1.X - input.ContentOffset.X, p.Y + input.CaretPoint1.Y - input.ContentOffset.Y + input.Font.Height / 2);
+				}
+				FNControl Named(FNControl parent, string name) => parent.Controls.Find(x => x.Name == name);
+				App.Tap(TextPoint(8));
+				Assert.Equal(8, input.CaretIndex);
+				var center = Named(canvas.RootControl, "centerAnchor");
+				Assert.True(center.Visible);
+				Point from = App.Center(center);
+				App.Drag(from, new Point(from.X - 40, from.Y));
+				App.Pump(400);
+				Assert.True(input.HasFocus && center.Visible);
+				Assert.InRange(input.CaretIndex, 2, 6);
+				// a tap on it brings up the menu, whose Paste inserts at the caret
+				int at = input.CaretIndex;
+				App.Tap(App.Center(center));
+				App.Tap(App.Center(Named(Named(canvas.RootControl, "contextMenu"), "contextMenu" + Android.Resource.Id.Paste)));
+				Assert.Equal("alpha beta gamma".Insert(at, "work"), input.Text);
+				// a double-tapped word is selected, and its left anchor drags the selection's start
+				input.Text = "alpha beta gamma";
+				from = TextPoint(13);
+				App.Touch(MotionEventActions.Down, from.X, from.Y, 50);
+				App.Touch(MotionEventActions.Up, from.X, from.Y, 100);
+				App.Touch(MotionEventActions.Down, from.X, from.Y, 50);
+				App.Touch(MotionEventActions.Up, from.X, from.Y, 1000);
+				App.Pump(400);
+				Assert.Equal("gamma", input.SelectedText);
+				var left = Named(canvas.RootControl, "leftAnchor");
+				from = App.Center(left);
+				App.Drag(from, new Point(from.X - 40, from.Y));
+				App.Pump(400);
+				Assert.True(input.HasFocus && left.Visible);
+				Assert.EndsWith(" gamma", input.SelectedText);
 
 				// Done hides the keyboard and the canvas comes back down.
 				ic.PerformEditorAction(ImeAction.Done);

@@ -56,6 +56,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 			titleLabel.AutoSize = FNTextAutoSize.WidthHeight;
 			Add(titleLabel);
 			Size = DefaultSize;
+			// Enter and Escape reach EnterHandler and EscapeHandler buttons among the focus controls
+			CanFocus = true;
 
 			CleanupAutomationObjects();
 			if (Canvas.AutomationEnabled)

@@ -328,11 +328,13 @@ namespace IxlaRel.OpenGL.UI.Controls
 			int max = editableText.Length();
 
 			// Without focus the commands act on the whole text; with focus they act on the
-			// selection in text order, clamped to 0.
+			// selection in text order, or at the caret when nothing is selected.
 			if(HasFocus)
 			{
 				min = Math.Max(0, Math.Min(SelectStartIndex, SelectEndIndex));
 				max = Math.Max(0, Math.Max(SelectStartIndex, SelectEndIndex));
+				if (min == max)
+					min = max = CaretIndex;
 			}
 
 			switch (id)
@@ -368,6 +370,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 			// one update.
 			int result = 0;
 			bool doDown = true;
+			// As in a TextView, a single-line input types no Enter or Tab: they go on to the canvas.
+			if ((keyCode == Keycode.Enter || keyCode == Keycode.Tab) && !MultiLine)
+				return result;
 			if (otherEvent != null)
 			{
 				BeginBatchEdit();
