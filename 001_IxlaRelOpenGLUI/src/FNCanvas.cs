@@ -2251,15 +2251,15 @@ namespace IxlaRel.OpenGL.UI
 			if (held < 0 || held == e.ActionIndex)
 				return false;
 			var location = new Point((int)e.GetX(e.ActionIndex), (int)e.GetY(e.ActionIndex));
+			bool OnControl(FNGestureRecognizer r) => new Rectangle(CanvasLocation(r.Control), r.Control.Size).Contains(location);
 			if (action == MotionEventActions.PointerDown)
 			{
 				var startLocation = new Point((int)e.GetX(held), (int)e.GetY(held));
-				var control = RootControl.HitTest(startLocation, null);
-				while (control != null && control.Recognizers.FindPressAndTap() == null)
-					control = control.Parent;
-				if (control == null || !control.Enabled || !new Rectangle(CanvasLocation(control), control.Size).Contains(location))
+				recognizer = null;
+				for (var control = RootControl.HitTest(startLocation, null); control != null && recognizer == null; control = control.Parent)
+					recognizer = control.Recognizers.FindPressAndTap();
+				if (recognizer == null || !recognizer.Control.Enabled || !OnControl(recognizer))
 					return false;
-				recognizer = control.Recognizers.FindPressAndTap();
 				recognizer.State = FNGestureState.Started;
 				recognizer.StartLocation = startLocation;
 				recognizer.PreviousLocation = location;
@@ -2267,7 +2267,7 @@ namespace IxlaRel.OpenGL.UI
 				pressAndTapRecognizer = recognizer;
 				return true;
 			}
-			if (action != MotionEventActions.PointerUp || recognizer == null || !new Rectangle(CanvasLocation(recognizer.Control), recognizer.Control.Size).Contains(location))
+			if (action != MotionEventActions.PointerUp || recognizer == null || !OnControl(recognizer))
 				return false;
 			recognizer.State = FNGestureState.Ended;
 			recognizer.PreviousLocation = recognizer.CurrentLocation;

@@ -27,10 +27,8 @@ namespace Android.App
 		/// <summary>Gives a key to the window's views; a Back key that none of them takes goes to OnBackPressed.</summary>
 		public virtual bool DispatchKeyEvent(KeyEvent e)
 		{
-			var decor = (ViewGroup)Window.DecorView;
-			for (int i = 0; i < decor.ChildCount; i++)
-				if (decor.GetChildAt(i).DispatchKeyEvent(e))
-					return true;
+			if (Window.DecorView.DispatchKeyEvent(e))
+				return true;
 			if (e.KeyCode != Keycode.Back)
 				return false;
 			if (e.Action == KeyEventActions.Up)
