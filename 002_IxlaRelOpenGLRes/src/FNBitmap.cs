@@ -93,10 +93,15 @@ namespace IxlaRel.OpenGL.Res
 			else if (quality > 1.0)
 				quality = 1.0;
 			FileStream stream = new FileStream(fileName, FileMode.Create);
-			Bitmap.CompressFormat fmt = (format == FNBitmapFormat.Jpeg) ? Bitmap.CompressFormat.Jpeg : Bitmap.CompressFormat.Png;
-			bool result = Bitmap.Compress(fmt, (int)(quality * 100.0), stream);
-			stream.Close();
-			return result;
+			try
+			{
+				Bitmap.CompressFormat fmt = (format == FNBitmapFormat.Jpeg) ? Bitmap.CompressFormat.Jpeg : Bitmap.CompressFormat.Png;
+				return Bitmap.Compress(fmt, (int)(quality * 100.0), stream);
+			}
+			finally
+			{
+				stream.Close();
+			}
 		}
 
 		public override byte[] ToBytes(FNBitmapFormat format, double quality = 0.9)

@@ -24,7 +24,8 @@ namespace IxlaRel.OpenGL.Res
 		{
 			this.assembly = assembly;
 			this.prefix = prefix;
-			loaders.Add(this);
+			lock (syncObject)
+				loaders.Add(this);
 			LoadLanguageStrings();
 		}
 
@@ -33,7 +34,8 @@ namespace IxlaRel.OpenGL.Res
 			this.name = name;
 			this.assembly = assembly;
 			this.prefix = prefix;
-			loaders.Add(this);
+			lock (syncObject)
+				loaders.Add(this);
 			LoadNameStrings();
 		}
 
