@@ -65,7 +65,7 @@ namespace IxlaRel.OpenGL.UI
     public AnchorType Type
     {
       get { return type; }
-      set { type = value; }
+      set { type = value; Image = GetAnchorBitmap(type); Size = Image.Size; }
     }
 
     /// <summary>

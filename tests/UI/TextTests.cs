@@ -91,6 +91,10 @@ namespace Tests.UI
 				Assert.Equal(3, label.Controls.Count);
 				Assert.Equal(new Point(0, 2 * font.Height), label.Controls[2].Location);
 				Assert.Equal(new Size(font.StringSize("ccc").Width, 3 * font.Height), label.Size);
+				// A block list on its own stacks its blocks by their text's height.
+				var list = new FNTextBlockList(canvas, new FNTextBlockParams(font)) { Text = "a\nbb" };
+				Assert.Equal(new Point(0, font.Height), list[1].Location);
+				list.Destroy();
 
 				label.Text = "The quick brown fox jumps";
 				Assert.Equal(font.StringSize(label.Text).Width, label.Width);
@@ -204,7 +208,7 @@ namespace Tests.UI
 		}
 
 		[Fact]
-		public void TextInputsMaskRejectAndSurviveDeletesPastTheStart()
+		public void TextInputsMaskRejectLimitAndSurviveDeletesPastTheStart()
 		{
 			RunTyping(canvas =>
 			{
@@ -242,6 +246,13 @@ namespace Tests.UI
 				App.Key(Keycode.DpadLeft);
 				App.Key(Keycode.Del);
 				Assert.Equal(("a", 2, 0), (empty.Text, changes, empty.CaretIndex));
+				// A MaxLength cuts the text; 0 or a negative one means no limit and keeps it.
+				empty.Text = "abc";
+				empty.MaxLength = 2;
+				empty.MaxLength = 0;
+				Assert.Equal("ab", empty.Text);
+				empty.MaxLength = -1;
+				Assert.Equal("ab", empty.Text);
 			});
 		}
 

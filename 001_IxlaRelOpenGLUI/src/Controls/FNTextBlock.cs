@@ -35,6 +35,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// dispose of our own resources
 				if (arrays != null) arrays.Destroy();
 				if (glyphs != null) glyphs.Clear();
+				foreach (FNRectangle r in rects) r.Dispose();
+				rects.Clear();
 			}
 
 			// clear references
@@ -620,7 +622,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				Destroy();
 				int i = 0;
 				// One block per line. A "\r\n" pair is removed as a whole, so k is the separator
-				// length. The blocks are placed one under another from the padding origin.
+				// length. The blocks are placed one under another from the padding origin, each
+				// refreshed first so that its height fits its text.
 				while (i < value.Length)
 				{
 					// find the next carriage return
@@ -633,6 +636,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					// create a block for this text
 					FNTextBlock block = new FNTextBlock(canvas, "textBlock", parms, value.Substring(i, j - i), blockWidth);
 					block.Location = p;
+					block.Refresh();
 					p.Y += block.Height;
 					Add(block);
 

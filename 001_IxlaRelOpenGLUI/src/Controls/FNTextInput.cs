@@ -1779,7 +1779,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// only the font in use triggers refreshes.
 				if (value != null)
 				{
-					parms.Font.AtlasResized -= HandleFontAtlasResized;
+					if (parms.Font != null)
+						parms.Font.AtlasResized -= HandleFontAtlasResized;
 					parms.Font = value;
 					parms.Font.AtlasResized += HandleFontAtlasResized;
 					SetNeedsRefresh();
@@ -1894,7 +1895,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					// the current text and keeps the caret inside it.
 					maxLength = (value > 0 ? value : 0);
 					string text = Text;
-					if (text.Length > maxLength)
+					if (maxLength != 0 && text.Length > maxLength)
 					{
 						Text = text.Remove(maxLength);
 						if (CaretIndex > maxLength)
