@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Views.Accessibility;
 using Android.Widget;
 using IxlaRel.OpenGL.UI;
+using IxlaRel.OpenGL.UI.Automation;
 using IxlaRel.OpenGL.UI.Controls;
 using Xunit;
 using Action = Android.Views.Accessibility.Action;
@@ -151,6 +153,10 @@ namespace Tests.UI
 				Assert.True(nodes["volume"].PerformAction(Action.ScrollForward, null));
 				Assert.Equal(5, slider.Position, 3);
 				Assert.Equal(1, moves);
+				// a position set in code keeps its exact value and is not reported back as a move
+				slider.Position = 42.5f;
+				Assert.Equal(42.5, slider.Position, 3);
+				Assert.Equal(1, moves);
 
 				((EditText)input.VirtualView.View).Text = "Ada";
 				Assert.Equal("Ada", input.Text);
@@ -214,8 +220,42 @@ namespace Tests.UI
 				App.Pump(50);
 				Assert.True(Nodes().ContainsKey("inner"));
 
+				// a view made for a control that already has its parent joins the parent's group
+				inner.VirtualView = new FNButtonVirtualView(inner);
+				inner.Frame = new Rectangle(20, 20, 100, 40);
+				App.Pump(50);
+				Assert.Equal(new Rectangle(220, 120, 100, 40), Bounds(Nodes()["inner"]));
+
 				panel.Remove(inner);
 				Assert.False(Nodes().ContainsKey("inner"));
+			});
+		}
+
+		[Fact]
+		public void DateNodeTakesTypedDatesInItsOwnFormat()
+		{
+			Run(canvas =>
+			{
+				var date = Add(new FNDate(canvas, "due"), new Rectangle(20, 20, 120, 30));
+				var view = (EditText)date.VirtualView.View;
+				// a device locale with the day first still reads the text as month/day/year
+				var culture = CultureInfo.CurrentCulture;
+				try
+				{
+					CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+					view.Text = "03/04/2021";
+				}
+				finally
+				{
+					CultureInfo.CurrentCulture = culture;
+				}
+				Assert.Equal(new DateTime(2021, 3, 4), date.Date);
+
+				// text around a date is replaced by the last date; a day past the month's end in year zero is clamped
+				view.Text = "x03/05/2021";
+				Assert.Equal((new DateTime(2021, 3, 4), "03/04/2021"), (date.Date, view.Text));
+				view.Text = "02/30/0000";
+				Assert.Equal(new DateTime(1, 2, 28), date.Date);
 			});
 		}
 	}

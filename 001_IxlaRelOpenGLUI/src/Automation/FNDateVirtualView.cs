@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Android.Text;
 using Android.Views;
@@ -14,13 +15,13 @@ namespace IxlaRel.OpenGL.UI.Automation
 		/// </summary>
 		const string DateFormat = "MM\\/dd\\/yyyy";
 		// Matches a date string in the expected format
-		Regex dateRegex = new Regex(@"\d{2}/\d{2}/\d{4}");
+		Regex dateRegex = new Regex(@"^\d{2}/\d{2}/\d{4}$");
 
 		private IxlaRel.OpenGL.UI.Controls.FNDate dateControl;
 		EditText dateView;
 
 		// The date that should currently be contained in the dateControl
-		private DateTime currDate = DateTime.Now;
+		private DateTime currDate = DateTime.Today;
 
 		/// <summary>
 		/// Creates accessibility information for the date control.
@@ -34,7 +35,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 			ClassName = "Date";
 
 			// The text starts as today's date, which agrees with currDate's initial value.
-			dateView.Text = DateTime.Now.ToString(DateFormat);
+			dateView.Text = DateTime.Now.ToString(DateFormat, CultureInfo.InvariantCulture);
 
 			dateView.TextChanged += HandleTextChanged;
 
@@ -80,7 +81,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 		{
 			RunOnCanvas(delegate
 			{
-				dateView.Text = dateControl.Date.ToString(DateFormat);
+				dateView.Text = dateControl.Date.ToString(DateFormat, CultureInfo.InvariantCulture);
 			});
 		}
 
@@ -95,22 +96,21 @@ namespace IxlaRel.OpenGL.UI.Automation
 		void HandleTextChanged(object sender, Android.Text.TextChangedEventArgs e)
 		{
 			String dateString = e.Text.ToString();
-			// IsMatch is unanchored, so any text containing the digit pattern passes. The fixed
-			// Substring positions below assume the match starts at index 0.
+			// The whole text must match, as the fixed Substring positions below assume.
 			if (dateRegex.IsMatch(dateString))
 			{
 				DateTime tempDate;
 				try
 				{
-					// Convert.ToDateTime parses with the current culture, so day and month order
-					// follows the device locale.
-					tempDate = Convert.ToDateTime(dateString);
+					// Parsed with the fixed format the text is written in; the device locale's day and
+					// month order or calendar play no part.
+					tempDate = DateTime.ParseExact(dateString, DateFormat, CultureInfo.InvariantCulture);
 				}
 				catch
 				{
 				// This handles the cases where the user inputs a date not otherwise expressible within the
 				// DateTime structure (Feb. 2015)
-				int year = Int32.Parse(dateString.Substring(6));
+				int year = Math.Max(Int32.Parse(dateString.Substring(6)), 1); // no earlier than year 1
 					// This reads fixed positions: month at 0-1, day at 3-4, year from 6 onward.
 					int month = Int32.Parse(dateString.Substring(0, 2));
 					int day = Int32.Parse(dateString.Substring(3, 2));
@@ -124,11 +124,10 @@ namespace IxlaRel.OpenGL.UI.Automation
 					day = Math.Max(day, 1); // min start at day 1
 					day = Math.Min(day, numDaysInMonth); // no later than the number of days in this month
 
-					tempDate = Convert.ToDateTime(year.ToString() + "/" + month.ToString() + "/" + day.ToString());
+					tempDate = new DateTime(year, month, day);
 				}
 
-				// Days truncates the span, so a parsed midnight less than 24 hours from currDate
-				// counts as no change.
+				// Both dates are midnights, so Days counts whole days between them.
 				if (currDate.Subtract(tempDate).Days != 0)
 				{
 					RunOnCanvas(
@@ -140,7 +139,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 					},
 					delegate
 					{
-						dateView.Text = currDate.Date.ToString(DateFormat);
+						dateView.Text = currDate.Date.ToString(DateFormat, CultureInfo.InvariantCulture);
 						// Reset on Canvas to ensure that an error appears to the VO user.
 					}
 				);
@@ -151,7 +150,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 				// Replaces non-matching text with the last accepted date. Writing Text raises
 				// TextChanged again, but the formatted value equals currDate's day, so nothing
 				// changes.
-				dateView.Text = currDate.Date.ToString(DateFormat);
+				dateView.Text = currDate.Date.ToString(DateFormat, CultureInfo.InvariantCulture);
 			}
 		}
 	}

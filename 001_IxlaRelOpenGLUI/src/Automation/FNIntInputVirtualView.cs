@@ -8,8 +8,8 @@ namespace IxlaRel.OpenGL.UI.Automation
 		public FNIntInputVirtualView(FNIntInput control) : base(control)
 		{
 			ClassName = "IntInput";
-			// Sets the signed-number input flag, since integer input may be negative.
-			inputView.InputType = InputTypes.NumberFlagSigned;
+			// A number class with the signed flag, since integer input may be negative.
+			inputView.InputType = InputTypes.ClassNumber | InputTypes.NumberFlagSigned;
 		}
 	}
 }

@@ -54,9 +54,9 @@ namespace IxlaRel.OpenGL.UI.Automation
 		private void HandleProgressChanged(object sender, SeekBar.ProgressChangedEventArgs e)
 		{
 			var currentScrollProgress = ConvertSeekPositiontoScroll();
-			// Only pushes a value to the control when it really moved, so a sync from
-			// SetScrollProsition does not fire FirePositionChanged again.
-			if (currSliderPosition != currentScrollProgress)
+			// Only a move by the user or a service is pushed to the control: the bar fires this at
+			// once when SetScrollProsition sets it, and the control's exact position must stay.
+			if (e.FromUser && currSliderPosition != currentScrollProgress)
 			{
 				currSliderPosition = currentScrollProgress;
 				sliderControl.Position = currentScrollProgress;
@@ -76,7 +76,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 				{
 					sliderView.Progress = progress;
 					// Stores the rounded value read back from the bar, not the control's exact
-					// position, so the next handler call sees no change.
+					// position; a later move on the bar is compared with it.
 					currSliderPosition = ConvertSeekPositiontoScroll();
 				}
 			}

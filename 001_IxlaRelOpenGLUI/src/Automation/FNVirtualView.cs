@@ -72,7 +72,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 					if (control.Parent == null)
 						parentView = null;
 					else
-						parentView = control.Parent.VirtualView?.parentView;
+						parentView = control.Parent.VirtualView?.IsViewGroup == true ? control.Parent.VirtualView.ViewGroup : null;
 				}
 
 				if (parentView != null)
