@@ -105,6 +105,36 @@ namespace Tests.UI
 		}
 
 		[Fact]
+		public void ListKeepsSelectedRowInViewAndScrollBarBesideRows()
+		{
+			App.Run(canvas =>
+			{
+				string[] items = Enumerable.Range(0, 20).Select(i => "Item " + i).ToArray();
+				// Before any layout the selected row has no row control.
+				Assert.Null(new StringList(canvas, items) { SelectedRow = 3 }.SelectedRowControl);
+
+				var list = App.Add(new StringList(canvas, items), new Rectangle(20, 20, 200, 200));
+				Tap(App.Center(list.RowControls[0]));
+				Assert.Equal(0, list.SelectedRow);
+				// The wheel scrolls row 0 out of view, so it has no row control; Home shows it again.
+				canvas.HandleMouseInput(new FNMouseInput(FNInputAction.Wheel, FNMouseButton.None, App.Center(list), -120 * 10));
+				Assert.Equal("Item 19", ShownRows(list).Last());
+				Assert.Null(list.SelectedRowControl);
+				App.Key(Keycode.MoveHome);
+				Assert.Equal("Item 0", ShownRows(list)[0]);
+				Assert.Same(list.RowControls[0], list.SelectedRowControl);
+
+				// A wider list keeps the scroll bar at its right edge and the rows beside it.
+				list.Width = 300;
+				canvas.Draw();
+				FNScrollBar bar = Find<FNScrollBar>(list);
+				Assert.True(bar.Visible);
+				Assert.Equal(300 - bar.Width, bar.X);
+				Assert.All(list.RowControls.Where(r => r.Visible), r => Assert.Equal(bar.X, r.Width));
+			});
+		}
+
+		[Fact]
 		public void MenuBarItemOpensPopupWhoseItemFiresAndCloses()
 		{
 			App.Run(canvas =>
@@ -140,6 +170,42 @@ namespace Tests.UI
 			});
 		}
 
+		/// <summary>A label whose text keeps a padding, and that can start without a font as on a canvas that has no default one.</summary>
+		private class PaddedLabel : FNLabel
+		{
+			public PaddedLabel(FNCanvas canvas, int padding, bool noFont = false) : base(canvas, "padded", "Padded")
+			{
+				parms.Padding = padding;
+				if (noFont)
+					parms.Font = null;
+			}
+		}
+
+		[Fact]
+		public void LabelKeepsTextInsideItsPadding()
+		{
+			App.Run(canvas =>
+			{
+				var label = App.Add(new PaddedLabel(canvas, 8) { Alignment = FNTextAlignment.TopLeft }, new Rectangle(20, 20, 200, 60));
+				FNTextBlock block = Find<FNTextBlock>(label);
+				Assert.Equal(new Point(8, 8), block.Location);
+				label.Alignment = FNTextAlignment.BottomRight;
+				canvas.Draw();
+				Assert.Equal(new Point(200 - 8, 60 - 8), new Point(block.Right, block.Bottom));
+				label.Alignment = FNTextAlignment.MiddleLeft;
+				canvas.Draw();
+				Assert.Equal(new Point(8, (60 - block.Height) / 2), block.Location);
+
+				// A font given to a label that started without one is taken.
+				var bare = new PaddedLabel(canvas, 0, true);
+				FNFont font = canvas.GetFont(FNFont.DefaultFontSize);
+				bare.Font = font;
+				App.Add(bare, new Rectangle(20, 100, 200, 40));
+				Assert.Same(font, bare.Font);
+				Assert.True(Find<FNTextBlock>(bare).Width > 0);
+			});
+		}
+
 		[Fact]
 		public void TabTapSwitchesShownControl()
 		{
@@ -147,7 +213,7 @@ namespace Tests.UI
 			{
 				var tabs = new FNTabContainer(canvas, "tabs2", true);
 				var a = new FNControl(canvas, "a") { BackgroundColor = Green };
-				var b = new FNControl(canvas, "b") { BackgroundColor = Blue };
+				var b = new FNControl(canvas, "b") { BackgroundColor = Blue, CanFocus = true };
 				a.ContainerInfo.Title = "Green";
 				b.ContainerInfo.Title = "Blue";
 				tabs.AddTab(a);
@@ -172,6 +238,14 @@ namespace Tests.UI
 				// The selected tab's button shows its pressed image.
 				Assert.Same(FNTabContainer.DefaultTabButtonPressed, tabs.Tabs[1].Button.BackgroundImage);
 				Assert.Same(FNTabContainer.DefaultTabButton, tabs.Tabs[0].Button.BackgroundImage);
+
+				// With the last tab removed no tab is selected, and focus no longer goes to its control.
+				tabs.RemoveTab(tabs.Tabs[0]);
+				tabs.RemoveTab(tabs.Tabs[0]);
+				Assert.Null(tabs.SelectedTab);
+				canvas.FocusControl = null;
+				tabs.HasFocus = true;
+				Assert.Null(canvas.FocusControl);
 			});
 		}
 

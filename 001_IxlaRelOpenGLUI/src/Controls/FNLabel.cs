@@ -89,15 +89,16 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 		        // Second pass: blocks are placed again inside the final Width/Height, which
 		        // auto-size may have just changed, and this replaces the locations set above.
-		        pt = Point.Empty;
+		        pt = new Point(parms.Padding, parms.Padding);
 		        switch (parms.Alignment & FNTextAlignment.Vertical)
 		        {
 		            case FNTextAlignment.Middle:
-		                // For example, Height 60 and content height 48 put the first block at Y 6.
-		                pt.Y = (Height - size.Height) / 2;
+		                // For example, Height 60 and content height 48 with padding 4 put the first
+		                // block at Y 10.
+		                pt.Y = (Height - size.Height) / 2 + parms.Padding;
 		                break;
 		            case FNTextAlignment.Bottom:
-		                pt.Y = Height - size.Height;
+		                pt.Y = Height - size.Height + parms.Padding;
 		                break;
 		            default:
 		                break;
@@ -111,9 +112,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 		                    pt.X = (Width - block.Width) / 2;
 		                    break;
 		                case FNTextAlignment.Right:
-		                    pt.X = Width - block.Width;
+		                    pt.X = Width - block.Width - parms.Padding;
 		                    break;
-		                // Left alignment leaves X at 0 for every block.
+		                // Left alignment leaves X at the padding for every block.
 		                default:
 		                    break;
 		            }
@@ -204,7 +205,8 @@ namespace IxlaRel.OpenGL.UI.Controls
                 // A null font is ignored, so parms.Font never becomes null through this setter.
                 if (value != null && value != parms.Font)
                 {
-					parms.Font.AtlasResized -= HandleFontAtlasResized;
+					if (parms.Font != null)
+						parms.Font.AtlasResized -= HandleFontAtlasResized;
                     parms.Font = value;
 	                parms.Font.AtlasResized += HandleFontAtlasResized;
                     SetNeedsRefresh();

@@ -85,15 +85,19 @@ namespace IxlaRel.OpenGL.UI.Controls
 	        // A zero-sized list does no layout at all.
 	        if ((needsRefresh || force) && scrollBar != null && Width > 0 && Height > 0)
             {
-				// A change of width alone only stretches the visible rows. Because they come
-				// first, the loop stops at the first hidden one.
+				// A change of width alone only moves the scrollbar and stretches the visible rows
+				// to the new content width. Because they come first, the loop stops at the first
+				// hidden one.
 				if (X == lastFrame.X && Y == lastFrame.Y && Height == lastFrame.Height && Width != lastFrame.Width)
 				{
+					controlArea.Width = Width;
+					contentSize.Width = scrollBar.Visible ? Width - scrollBar.Width : Width;
+					scrollBar.X = contentSize.Width;
 					foreach (FNControl rowControl in rowControls)
 					{
 						if (!rowControl.Visible)
 							break;
-						rowControl.Width = Width;
+						rowControl.Width = contentSize.Width;
 					}
 				}
 				else
@@ -363,7 +367,11 @@ namespace IxlaRel.OpenGL.UI.Controls
             }
         }
 
-		public virtual FNControl SelectedRowControl => (selectedRow >= 0 && selectedRow < NumRows) ? rowControls[selectedRow - topRow] : null;
+		/// <summary>
+		/// Null when no row is selected or the selected row has no visible row control.
+		/// </summary>
+		public virtual FNControl SelectedRowControl => (selectedRow >= 0 && selectedRow < NumRows && selectedRow >= topRow
+			&& selectedRow - topRow < rowControls.Count && rowControls[selectedRow - topRow].Visible) ? rowControls[selectedRow - topRow] : null;
 
 		private void SetSelectedRow(int row, bool fireEvent = true)
         {
@@ -382,9 +390,11 @@ namespace IxlaRel.OpenGL.UI.Controls
 					SelectionChanged?.Invoke((selectedRow != -1) ? rowControls[selectedRow - topRow] : null, EventArgs.Empty);
 			}
 
-            // set focus on the row if there's one selected
+            // set focus on the row if there's one selected; an unchanged selection may have
+            // been scrolled out of view, so it is shown first
             if ((selectedRow >= 0) && (selectedRow < NumRows) && fireEvent)
             {
+                ShowRow(selectedRow);
                 row = selectedRow - topRow;
                 if (rowControls[row].CanFocus)
                 {

@@ -71,6 +71,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// Clean up canvas
 				if (canvasResizedHandler != null)
 					canvas.Resized -= canvasResizedHandler;
+				// A caller-owned item list must no longer call into, or keep alive, this menu
+				if (items != null)
+					items.ListChanged -= HandleListChanged;
 			}
 
 			// Fields are cleared even when not disposing, so a disposed menu no longer holds its

@@ -91,6 +91,12 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// Clean up canvas
 				if (canvasResizedHandler != null)
 					canvas.Resized -= canvasResizedHandler;
+				// A caller-owned item list must no longer call into, or keep alive, this bar
+				if (items != null)
+				{
+					items.ListChanged -= HandleListChanged;
+					items.ListChanged -= UpdateItemColors;
+				}
 			}
 
 			items = null;

@@ -281,10 +281,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 		/// </summary>
 		public override void HandleMouseEnter()
 		{
-			if (Enabled)
+			// An item with no owning menu yet has no siblings to deselect.
+			if (Enabled && menu != null)
 			{
-				// Assumes the owning menu is a bar or a popup; with no menu set, the cast yields
-				// null and the loop fails.
+				// The owning menu is a bar or a popup.
 				FNMenuItemList items = (menu as FNMenuBar != null) ? ((FNMenuBar) menu).Items : ((FNMenuPopup) menu).Items;
 				foreach (FNMenuItem item in items)
 					item.Selected = (item == this);

@@ -371,8 +371,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				if (tab == selectedTab)
 				{
 					// When the selected tab is removed the tab that slides into its index is
-					// selected, or the previous one if it was last; with no tabs left selectedTab
-					// still refers to the removed tab. No Switching event is fired here.
+					// selected, or the previous one if it was last; with no tabs left no tab is
+					// selected. No Switching event is fired here.
 					if (index >= tabs.Count)
 						index -= 1;
 					if (index >= 0 && index < tabs.Count)
@@ -384,6 +384,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 						tabs[index].Selected = true;
 						FireSwitched(tab, selectedTab);
 					}
+					else
+						selectedTab = null;
 				}
 				SetNeedsRefresh();
 			}
@@ -396,6 +398,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 			if (tab != null)
 			{
 				Remove(tab.Control);
+				// The removed control no longer points back at this container; the new one does.
+				tabControl.ContainerInfo.Container = null;
+				newTabControl.ContainerInfo.Container = this;
 				tab.Control = newTabControl;
 				Insert(Controls.IndexOf(tabBar), tab.Control);
 				// The new control takes over the old one's visibility and frame, so swapping the

@@ -434,12 +434,14 @@ public class FNVerticalMultiSwitch : FNImageButton
                     }
                 buttons = new FNMultiButton[value.Length];
                 buttonWidth = 0;
-                // A single title gets the plain segment image, and its width is taken without a
-                // forced refresh.
+                // A single title gets the plain segment image; as below, its width is taken after
+                // the font is set and the button refreshed.
                 if (value.Length == 1)
                     {
                     FNMultiButton button = new FNMultiButton(canvas, "vmultiButton0", 0, offBitmap, onBitmap, offDisabledBitmap, onBitmap, onDisabledBitmap, value[0],
                         onTextColor, onTextDisabledColor, offTextColor, offTextDisabledColor, FNMultiSwitch.DefaultMultiButtonTextOffsets);
+                    button.TitleLabel.Font = canvas.GetFont(FNFont.DefaultFontSize, false, false, false, true);
+                    button.Refresh(true);
                     buttonWidth = button.TitleLabel.Width;
                     buttons[0] = button;
                     }

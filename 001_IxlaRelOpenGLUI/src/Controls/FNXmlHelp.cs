@@ -108,7 +108,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 				doc.Load(fileName);
 				Load(doc);
 			}
-			catch {}
+			catch (Exception e)
+			{
+				FNLogger.Error("FNXmlHelp.Load: {0}", e.ToString());
+			}
 		}
 
 		public void Load(System.IO.Stream stream)
@@ -120,7 +123,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 				doc.Load(stream);
 				Load(doc);
 			}
-			catch {}
+			catch (Exception e)
+			{
+				FNLogger.Error("FNXmlHelp.Load: {0}", e.ToString());
+			}
 		}
 
 		public void LoadXml(string xml)
@@ -132,7 +138,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 				doc.LoadXml(xml);
 				Load(doc);
 			}
-			catch {}
+			catch (Exception e)
+			{
+				FNLogger.Error("FNXmlHelp.Load: {0}", e.ToString());
+			}
 		}
 
 		public void Load(XmlDocument doc)
@@ -151,7 +160,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 					Add(section);
 				}
 			}
-			catch {}
+			catch (Exception e)
+			{
+				FNLogger.Error("FNXmlHelp.Load: {0}", e.ToString());
+			}
 		}
 
 		#endregion
