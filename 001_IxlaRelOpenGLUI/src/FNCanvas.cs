@@ -192,7 +192,8 @@ namespace IxlaRel.OpenGL.UI
 				{
 					// End any running slide first so the root position is final before the
 					// accumulated offset is added back.
-					prevSoftInputAnimation?.End();
+					if (prevSoftInputAnimation != null)
+						CompleteAnimation(prevSoftInputAnimation.id);
 					rootControl.Y += softInputCanvasHeight;
 					softInputCanvasHeight = 0;
 
@@ -204,7 +205,8 @@ namespace IxlaRel.OpenGL.UI
 				}
 				return;
 			}
-			prevSoftInputAnimation?.End();
+			if (prevSoftInputAnimation != null)
+				CompleteAnimation(prevSoftInputAnimation.id);
 			softInput.TextInput.Refresh(true);
 			var frame = new Point(0, CanvasLocation(softInput.TextInput).Y);
 
@@ -278,19 +280,18 @@ namespace IxlaRel.OpenGL.UI
 			if (sizeDiff.Height != 0)
 			{
 				softInputCanvasHeight += sizeDiff.Height;
-				// Upward moves slide over 0.4 s; downward moves jump immediately, and the previous
-				// animation object is passed to Animate again.
+				// Upward moves slide over 0.4 s; downward moves jump immediately.
 				if (sizeDiff.Height > 0)
 				{
 					Rectangle toFrame = rootControl.Frame;
 					toFrame.Y -= sizeDiff.Height;
 					softInputAnimation = new FNControlAnimation(0.4f, rootControl, FNAnimationFlags.None, rootControl.Frame, toFrame);
+					Animate(softInputAnimation);
 				}
 				else
 				{
 					rootControl.Y -= sizeDiff.Height;
 				}
-				Animate(softInputAnimation);
 				Refresh();
 			}
 			// Remember this animation and height so the next change can end it and compare against
@@ -1040,7 +1041,7 @@ namespace IxlaRel.OpenGL.UI
 				control = control.Parent;
 			}
 
-			Rectangle localR = rootControl.Frame;
+			Rectangle localR = Rectangle.Empty;
 			Rectangle r = rootControl.Frame;
 
 			// Walks from the root down, intersecting each ancestor's frame so the result is the
@@ -1261,7 +1262,9 @@ namespace IxlaRel.OpenGL.UI
 		{
 			// Iterate over a copy because begin, animate and end callbacks may add or remove
 			// animations from the live list.
-			List<FNAnimation> animateAnims = new List<FNAnimation>(animations);
+			List<FNAnimation> animateAnims;
+			lock (animations)
+				animateAnims = new List<FNAnimation>(animations);
 
 			foreach (var animation in animateAnims)
 			{
@@ -1306,13 +1309,16 @@ namespace IxlaRel.OpenGL.UI
 			}
 
 			// remove animations that have ended, do this after progressing so operations on animation complete aren't delayed while loop finishes
-			for (int ii = animations.Count - 1; ii >= 0; --ii)
+			lock (animations)
 			{
-				if (animations[ii].complete)
+				for (int ii = animations.Count - 1; ii >= 0; --ii)
 				{
-					if (animations[ii].trace)
-						Console.WriteLine("ProcessAnimations: {0} remove", animations[ii].id);
-					animations.RemoveAt(ii);
+					if (animations[ii].complete)
+					{
+						if (animations[ii].trace)
+							Console.WriteLine("ProcessAnimations: {0} remove", animations[ii].id);
+						animations.RemoveAt(ii);
+					}
 				}
 			}
 

@@ -309,9 +309,8 @@ namespace IxlaRel.OpenGL.UI
 		/// <param name="t">The time in seconds.</param>
 		private static float CalculateVelocity(float v0, float a, float t)
 		{
-			// Uses half of a * t. With v0 = 3000, a = -15000 and t = 0.1 the result is 2250, not
-			// 1500.
-			return v0 + a * t / 2;
+			// With v0 = 3000, a = -15000 and t = 0.1 the result is 1500.
+			return v0 + a * t;
 		}
 
 		/// <summary>

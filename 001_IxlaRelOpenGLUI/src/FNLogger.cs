@@ -13,6 +13,7 @@ namespace IxlaRel.OpenGL.UI
 
 		static string fileName = "";
 		static StreamWriter writer = null;
+		static readonly object writerLock = new object();
 		static FNLoggingLevel logLevel = FNLoggingLevel.Verbose;
 
 		private static void Open(string fileName, bool start)
@@ -55,7 +56,7 @@ namespace IxlaRel.OpenGL.UI
 				{
 				if (IsOpen)
 					{
-					lock (writer)
+					lock (writerLock)
 						{
 						writer.Close();
 						writer = null;
@@ -85,7 +86,7 @@ namespace IxlaRel.OpenGL.UI
 					// message is itself the format string, so braces in it are placeholders. A
 					// malformed one throws and the line is silently lost.
 					string line = string.Format(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + " - " + message, parms);
-					lock (writer)
+					lock (writerLock)
 						{
 						Console.WriteLine(line);
 						writer.WriteLine(line);

@@ -86,6 +86,7 @@ namespace IxlaRel.OpenGL.UI
           {
             ShowingKeyboard(this, EventArgs.Empty);
           }
+          showingKeyboard = true;
         }
         if (needRestartInput)
         {

@@ -44,14 +44,15 @@ namespace Tests.UI
 				Assert.Equal(1, taps);
 
 				// pan: the content follows the finger (then a pause before the lift, so no fling)
-				var scroll = App.Add(new FNScrollArea(canvas, "scroll") { ContentSize = new Size(100, 2000) }, new Rectangle(200, 60, 200, 300));
+				var scroll = App.Add(new FNScrollArea(canvas, "scroll") { ContentSize = new Size(1000, 2000) }, new Rectangle(200, 60, 200, 300));
 				Point c = App.Center(scroll);
 				App.Drag(c, Offset(c, 0, -100), 10, false);
 				Assert.Equal(new Point(0, 100), scroll.ContentOffset);
 				App.Touch(MotionEventActions.Move, c.X, c.Y - 100, 200);
 				App.Touch(MotionEventActions.Up, c.X, c.Y - 100, 500);
 
-				// fling: a quick drag keeps the content moving after the lift, then it stops
+				// fling: a quick drag keeps the content moving after the lift, then it stops; a vertical one leaves X alone
+				scroll.ContentOffset = new Point(400, 100);
 				App.Drag(c, Offset(c, 0, -100));
 				int lifted = scroll.ContentOffset.Y;
 				Assert.Equal(200, lifted);
@@ -62,7 +63,7 @@ namespace Tests.UI
 					App.Pump(200);
 				}
 				Assert.True(stopped > lifted + 10, "fling moved " + (stopped - lifted));
-				Assert.Equal(stopped, scroll.ContentOffset.Y);
+				Assert.Equal(new Point(400, stopped), scroll.ContentOffset);
 
 				// pinch: two fingers moving apart on a control with a pinch recognizer
 				var zoomable = App.Add(new FNControl(canvas, "zoomable"), new Rectangle(420, 20, 200, 200));
@@ -195,6 +196,16 @@ namespace Tests.UI
 				App.Pump(100);
 				Assert.Equal(0, taps);
 
+				// with two long-press handlers, removing one leaves the other firing
+				int longPresses = 0;
+				EventHandler other = (s, e) => { };
+				box.LongPressed += (s, e) => longPresses++;
+				box.LongPressed += other;
+				box.LongPressed -= other;
+				App.Touch(MotionEventActions.Down, c.X, c.Y);
+				Assert.True(App.WaitFor(() => longPresses == 1));
+				App.Touch(MotionEventActions.Up, c.X, c.Y, 500);
+
 				// a fling stops at the content's edge
 				var scroll = App.Add(new FNScrollArea(canvas, "scroll") { ContentSize = new Size(100, 330) }, new Rectangle(200, 60, 200, 300));
 				c = App.Center(scroll);
@@ -240,6 +251,30 @@ namespace Tests.UI
 
 				// Invoke on the main thread runs the delegate at once
 				Assert.Equal(7, canvas.Invoke(new Func<int>(() => 7)));
+			});
+		}
+
+		[Fact]
+		public void SoftKeyboardShiftsTheCanvasAndItsVisibleRectangles()
+		{
+			App.Run(canvas =>
+			{
+				// an input the keyboard would cover: the canvas slides up
+				var input = App.Add(new FNTextInput(canvas, "lowInput", ""), new Rectangle(20, 380, 300, 40));
+				input.HasFocus = true;
+				input.Editing = true;
+				Assert.True(App.WaitFor(() => canvas.Animating && canvas.SoftInput.Visible));
+
+				// the keyboard shrinks during the slide: the canvas moves down at once and stays there
+				canvas.SoftInput.Size = new Size(0, 150);
+				int shifted = canvas.RootControl.Y;
+				Assert.True(App.WaitFor(() => !canvas.Animating));
+				App.Pump(100);
+				Assert.Equal(shifted, canvas.RootControl.Y);
+				Assert.InRange(canvas.CanvasLocation(input).Y + input.Height, 0, App.Height - 150);
+
+				// the visible rectangle of the shifted input is where it shows on the canvas
+				Assert.Equal(new Rectangle(canvas.CanvasLocation(input), input.Size), canvas.VisibleControlRect(input));
 			});
 		}
 

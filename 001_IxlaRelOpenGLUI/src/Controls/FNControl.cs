@@ -406,7 +406,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 }
 
                 // re-setup the drawState since sub-sub-subcontrols may have changed it
-                SetDrawState(childDrawState, false, false);
+                control.SetDrawState(childDrawState, false, false);
 
                 // have the subcontrol draw the rest of its stuff
                 control.DrawOver(childDrawState);
@@ -565,6 +565,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                     }
                     else
                     {
+                        backgroundImage.Dispose();
                         backgroundImage = null;
                     }
                     SetNeedsRefresh();
@@ -946,10 +947,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 else if (canvas != null && canvas.TouchControl == this)
                 {
                     canvas.TouchControl = null;
-                    if (longPressTimer != null)
-                    {
-                        longPressTimer.Stop();
-                    }
+                    longPressTimer?.Stop();
                 }
                 if (changed)
                 {
@@ -1361,13 +1359,14 @@ namespace IxlaRel.OpenGL.UI.Controls
         readonly object LongPressEventLock = new object();
         public virtual void LongPress()
         {
-            if (longPressed != null)
+            var handler = longPressed;
+            if (handler != null)
             {
                 if (!generateTapAfterLongPress)
                 {
                     tapFired = true;
                 }
-                longPressed(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
@@ -1391,7 +1390,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 lock (LongPressEventLock)
                 {
                     longPressed -= value;
-                    if (longPressTimer != null)
+                    if (longPressed == null && longPressTimer != null)
                     {
                         longPressTimer.Stop();
                         longPressTimer = null;
@@ -1402,9 +1401,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 
         private void HandleLongPressTimer(object sender, EventArgs e)
         {
-            if (longPressTimer != null)
+            var timer = longPressTimer;
+            if (timer != null)
             {
-                longPressTimer.Stop();
+                timer.Stop();
                 if (touchDistance < DefaultMaxTouchDistance)
                 {
                     LongPress();
@@ -1443,10 +1443,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 if (TouchEnabled)
                 {
                     Touching = true;
-                    if (longPressTimer != null)
-                    {
-                        longPressTimer.Start();
-                    }
+                    longPressTimer?.Start();
                     if (CanFocus)
                     {
                         HasFocus = true;
@@ -1481,10 +1478,7 @@ namespace IxlaRel.OpenGL.UI.Controls
             case FNInputAction.Up:
                 if (TouchEnabled && Touching)
                 {
-                    if (longPressTimer != null)
-                    {
-                        longPressTimer.Stop();
-                    }
+                    longPressTimer?.Stop();
                     if (input.NumTouches == 1)
                     {
                         if (touchDistance < DefaultMaxTouchDistance ||
