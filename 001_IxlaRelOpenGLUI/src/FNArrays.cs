@@ -231,9 +231,11 @@ namespace IxlaRel.OpenGL.UI
 			indexId = DeleteBuffer(indexId);
 			indexId = 0;
 
-			// Clear then takes this object's counts back out of the global totals.
-			lock (arrays)
-				arrays.Remove(id);
+			// Clear then takes this object's counts back out of the global totals. Once the
+			// manager is closed there is no registry left to leave.
+			if (arrays != null)
+				lock (arrays)
+					arrays.Remove(id);
 			Clear();
 		}
 
@@ -348,12 +350,15 @@ namespace IxlaRel.OpenGL.UI
 		public void Add(FNArrays append)
 		{
 			// New vertices go after the longest of the three counts. For example, with 8 vertices
-			// here, an appended index of 2 becomes 10.
+			// here, an appended index of 2 becomes 10. An empty arrays has nothing to add.
+			if (append.buffer == null)
+				return;
 			uint n = Math.Max(Math.Max(numVertices, numTexCoords), numColors);
 			if (buffer == null)
 				buffer = new FNVertex[append.buffer.Length];
 			else
 				Array.Resize(ref buffer, buffer.Length + append.buffer.Length);
+			allocVertices += append.buffer.Length;
 			// The whole capacity of the appended buffer is copied, not only its used entries.
 			Array.Copy(append.buffer, 0, buffer, n, append.buffer.Length);
 			
@@ -361,6 +366,7 @@ namespace IxlaRel.OpenGL.UI
 				indices = new ushort[append.indices.Length];
 			else
 				Array.Resize(ref indices, indices.Length + append.indices.Length);
+			allocIndices += append.indices.Length;
 			Array.Copy(append.indices, 0, indices, numIndices, append.indices.Length);
 			for (uint i = numIndices; i < (numIndices + append.numIndices); i++)
 				indices[i] += (ushort) n;
@@ -374,6 +380,7 @@ namespace IxlaRel.OpenGL.UI
 			usedTexCoords += (int) append.numTexCoords;
 			usedColors += (int) append.numColors;
 			usedIndices += (int) append.numIndices;
+			changed = true;
 		}
 
 		// add elements to the list structures
@@ -612,6 +619,7 @@ namespace IxlaRel.OpenGL.UI
 				for (int i = 0; i < numVertices; i++)
 					buffer[i].x += x;
 			}
+			changed = true;
 		}
 		
 		public void TranslateYTo(int value)
@@ -622,6 +630,7 @@ namespace IxlaRel.OpenGL.UI
 				for (int i = 0; i < numVertices; i++)
 					buffer[i].y += y;
 			}
+			changed = true;
 		}
 
 		/// <summary>
@@ -809,8 +818,9 @@ namespace IxlaRel.OpenGL.UI
 					GL.DisableVertexAttribArray(shader.TexCoordLoc);
 				shader.Unbind();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				FNLogger.Error("FNArrays.Draw EXCEPTION: {0}", ex.ToString());
 			}
 		}
 

@@ -121,8 +121,9 @@ namespace IxlaRel.OpenGL.UI
 					pair.Value.Dispose();
 					}
 				}
-			catch (Exception)
+			catch (Exception ex)
 				{
+				FNLogger.Error("FNMultiAtlasArrays.Draw EXCEPTION: {0}", ex.ToString());
 				}
 			}
 		}

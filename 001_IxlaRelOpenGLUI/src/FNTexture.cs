@@ -79,15 +79,15 @@ namespace IxlaRel.OpenGL.UI
     public static void Unload(FNTexture texture)
 
     {
-      // While paused, Unload does nothing at all, so the reference is not dropped; Resume only
-      // frees textures whose count already reached zero by other means.
-      if (!paused && texture != null)
+      // While paused only the reference is dropped, with no GL call; Resume then frees the
+      // textures whose count reached zero.
+      if (texture != null && textures != null)
       {
         lock (textures)
         {
           // DecRefCount stops at zero, so an extra Unload on a freed texture still frees and
           // removes it again without going negative.
-          if (texture.DecRefCount() <= 0)
+          if (texture.DecRefCount() <= 0 && !paused)
           {
             texture.Free();
             textures.Remove(texture.Name);
@@ -131,6 +131,7 @@ namespace IxlaRel.OpenGL.UI
       {
         paused = false;
         // unload any textures that have a refcount of 0 (may have happened while paused)
+        if (textures != null)
         lock (textures)
         {
           // Candidates are gathered first because Unload removes entries from the dictionary,
@@ -294,9 +295,7 @@ namespace IxlaRel.OpenGL.UI
         {
           canvas.MakeCurrent();
         }
-        // update the texture allocations
-        allocTextures -= this.size.Width * this.size.Height * this.depth;
-        // configure the texture
+        // configure the texture; a texture freed before has had its bytes subtracted by Free
         this.size = size;
         this.depth = depth;
         allocTextures += this.size.Width * this.size.Height * this.depth;
@@ -347,7 +346,6 @@ namespace IxlaRel.OpenGL.UI
         }
         // allocate the texture
         OpenTK.Graphics.ES20.GL.TexImage2D(TextureTarget.Texture2D, 0, internalFormat, size.Width, size.Height, 0, pixelFormat, PixelType.UnsignedByte, zeros);
-        OpenTK.Graphics.ES20.GL.Clear(ClearBufferMask.ColorBufferBit);
         if (IntPtr.Zero != zeros)
         {
           System.Runtime.InteropServices.Marshal.FreeHGlobal(zeros);

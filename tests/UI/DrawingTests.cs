@@ -255,6 +255,32 @@ namespace Tests.UI
 				Near(Color.Red, At(painter, 35, 145));
 				Near(Color.Blue, At(painter, 75, 145));
 				Near(Color.Red, At(painter, 115, 145));
+
+				// arrays changed after being drawn are drawn anew: moved, then added to (an empty arrays adds nothing)
+				plain.TranslateYTo(60);
+				Near(Color.Green, At(painter, 265, 75));
+				Near(Color.White, At(painter, 265, 35));
+				plain.TranslateXTo(160);
+				Near(Color.Green, At(painter, 175, 75));
+				Near(Color.White, At(painter, 265, 75));
+				var more = FNArrays.Create(FNShader.ColorShader);
+				plain.Add(more);
+				more.AddRect(250, 150, 280, 180, Color.Blue);
+				plain.Add(more);
+				more.Dispose();
+				Near(Color.Blue, At(painter, 265, 165));
+				Near(Color.Green, At(painter, 175, 75));
+
+				// a texture made while a frame is drawn leaves what the frame has drawn so far
+				painter.Paint = m =>
+				{
+					plain.Draw(m);
+					var made = FNTexture.Load(canvas);
+					made.Allocate(new Size(4, 4), 4);
+					FNTexture.Unload(made);
+				};
+				Near(Color.Green, At(painter, 175, 75));
+				Near(Color.White, At(painter, 150, 30));
 				painter.Paint = null;
 				foreach (var line in lines)
 					line.Dispose();
@@ -301,7 +327,6 @@ namespace Tests.UI
 				Assert.False(other.Allocate(new Size(4, 4), 1));
 				FNTexture.Unload(tex);
 				Assert.True(tex.Allocated);
-				tex.DecRefCount();
 				FNTexture.Resume();
 				Assert.False(tex.Allocated);
 				FNTexture.GetInfo(out textures1, out bytes1);
@@ -349,6 +374,31 @@ namespace Tests.UI
 				Assert.True(canvas.IsCurrent);
 				Assert.False(canvas.IsDirty);
 				Assert.Equal(before, shown);
+			});
+		}
+
+		[Fact]
+		public void TexturesPauseAndResumeWithTheManagerClosed()
+		{
+			App.Run(canvas =>
+			{
+				var all = new Rectangle(0, 0, canvas.Width, canvas.Height);
+				byte[] before = Snapshot(all);
+				// closed, as a disposed canvas leaves it, the texture manager still pauses and resumes
+				FNTexture.CloseTextureManager();
+				try
+				{
+					FNTexture.Pause();
+					FNTexture.Resume();
+				}
+				finally
+				{
+					// opened again and the textures remade as after a lost context, for the tests after this one
+					FNTexture.OpenTextureManager(canvas);
+					FNFont.Recontext();
+					FNControl.ReloadAll();
+				}
+				Assert.Equal(before, Snapshot(all));
 			});
 		}
 
