@@ -301,7 +301,7 @@ namespace OpenTK.Platform.Android
 			}
 		}
 
-				private static Keycode ToKeycode(Key key)
+		private static Keycode ToKeycode(Key key)
 		{
 			if (key >= Key.A && key <= Key.Z)
 				return Keycode.A + (key - Key.A);
