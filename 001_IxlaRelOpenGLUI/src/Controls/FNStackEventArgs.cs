@@ -1,12 +1,19 @@
+using System;
+
 namespace IxlaRel.OpenGL.UI.Controls
 {
 	/// <summary>
-	/// Stack event handler.
+	/// Information of an FNStackContainer event: the control on top before and after the change.
 	/// </summary>
-	/// <remarks>
-	/// This delegate defines the parameter list for a function you would create.
-	/// </remarks>
-	/// <param name="sender">The control that sent this event.</param>
-	/// <param name="e">Extra information about this event.</param>
-	public delegate void FNStackEventHandler(object sender, FNStackEventArgs e);
+	public class FNStackEventArgs : EventArgs
+	{
+		public FNStackEventArgs(FNControl fromControl, FNControl toControl)
+		{
+			FromControl = fromControl;
+			ToControl = toControl;
+		}
+
+		public FNControl FromControl;
+		public FNControl ToControl;
+	}
 }

@@ -1,16 +1,39 @@
+using System;
+
 namespace IxlaRel.OpenGL.UI.Controls
 {
 	/// <summary>
-	/// Input event handler.
+	/// The input a control received, for its TouchInput, MouseInput, CharInput and KeyInput
+	/// events; the property of the other kinds is null.
 	/// </summary>
-	/// <remarks>
-	/// This delegate defines the parameter list for input control event handler delegates.
-	/// </remarks>
-	/// <param name="sender">
-	///   The control that sent this event.
-	/// </param>
-	/// <param name="e">
-	///   Extra information about this event.
-	/// </param>
-	public delegate void InputEventHandler(object sender, InputEventArgs e);
+	public class InputEventArgs : EventArgs
+	{
+		public InputEventArgs(FNTouchInput input)
+		{
+			TouchInput = input;
+		}
+
+		public InputEventArgs(FNMouseInput input)
+		{
+			MouseInput = input;
+		}
+
+		public InputEventArgs(FNCharInput input)
+		{
+			CharInput = input;
+		}
+
+		public InputEventArgs(FNKeyInput input)
+		{
+			KeyInput = input;
+		}
+
+		public FNTouchInput TouchInput { get; }
+
+		public FNMouseInput MouseInput { get; }
+
+		public FNCharInput CharInput { get; }
+
+		public FNKeyInput KeyInput { get; }
+	}
 }
