@@ -46,7 +46,7 @@ namespace IxlaRel.OpenGL.Res
 		{
 			get
 			{
-				string name = "";
+				string name;
 				DisplayMetrics metrics = Application.Context.Resources.DisplayMetrics;
 				// This gives the exact Android density bucket, unlike the base's scale ranges.
 				// Unlisted densities return their numeric dpi.
