@@ -588,7 +588,7 @@ namespace IxlaRel.OpenGL.UI
 
 		public FNControlList GetFocusControls(out int focusedIndex)
 		{
-			FNControlList focusControls = null;
+			FNControlList focusControls;
 			rootControl.GetFocusControls(out focusControls, out focusedIndex);
 			return focusControls;
 		}
@@ -745,7 +745,7 @@ namespace IxlaRel.OpenGL.UI
 			// try its parent(s) if it didn't handle the input
 			while (!input.Handled && control.Parent != null)
 			{
-				bool adjustLocation = false;
+				bool adjustLocation;
 
 				// A pass-through control hands the touch to a sibling under the point; if none is
 				// found, its parent takes it.
