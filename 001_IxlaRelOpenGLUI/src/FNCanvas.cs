@@ -124,7 +124,7 @@ namespace IxlaRel.OpenGL.UI
 			gestureDetector.IsLongpressEnabled = false;
 
 			scaleDetector = new ScaleGestureDetector(context, this);
-			if ((int)(Build.VERSION.SdkInt) >= 19)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 				scaleDetector.QuickScaleEnabled = false;
 
 			// pause things here and resume them once the context is ready
