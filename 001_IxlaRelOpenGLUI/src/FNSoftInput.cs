@@ -243,12 +243,12 @@ namespace IxlaRel.OpenGL.UI
       public Size Size = Size.Empty;
       public Size Offset = Size.Empty;
 
-      public SoftInputEventArgs(bool visible, Size size, Size offset, FNControl fic)
+      public SoftInputEventArgs(bool visible, Size size, Size offset, FNControl textInput)
       {
         this.Visible = visible;
         this.Size = size;
         this.Offset = offset;
-        this.TextInput = fic;
+        this.TextInput = textInput;
       }
     }
 
