@@ -243,7 +243,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					(newSelStart != Selection.GetSelectionStart(editableText) ||
 						newSelEnd != Selection.GetSelectionEnd(editableText)))
 				{
-					Selection.SetSelection(editableText as ISpannable, selStart, newSelEnd);
+					Selection.SetSelection(editableText, selStart, newSelEnd);
 					result = true;
 				}
 			}
@@ -251,10 +251,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 			{
 				// Deselect. Remove the selection.
 				if (CaretIndex > editableText.Length())
-					Selection.RemoveSelection(editableText as ISpannable);
+					Selection.RemoveSelection(editableText);
 				else if (CaretIndex != Selection.GetSelectionStart(editableText))
 				{
-					Selection.SetSelection(editableText as ISpannable, CaretIndex);
+					Selection.SetSelection(editableText, CaretIndex);
 					result = true;
 				}
 			}
@@ -291,7 +291,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 						// together with a newline.
 						if (!didFirst)
 						{
-							Selection.SetSelection(editableText as ISpannable, max);
+							Selection.SetSelection(editableText, max);
 							editableText.Replace(min, max, pasteAsString);
 							didFirst = true;
 						}
@@ -340,7 +340,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 			switch (id)
 			{
 				case ID_SELECT_ALL:
-					Selection.SetSelection(editableText as ISpannable, 0, editableText.Length());
+					Selection.SetSelection(editableText, 0, editableText.Length());
 					break;
 				case ID_PASTE:
 					Paste(min, max);
@@ -606,14 +606,14 @@ namespace IxlaRel.OpenGL.UI.Controls
 					}
 					else
 					{
-						outText.Text = (Java.Lang.ICharSequence)EditableFactory.Instance.NewEditable(TextUtils.Substring(content, partialStartOffset, partialEndOffset));
+						outText.Text = EditableFactory.Instance.NewEditable(TextUtils.Substring(content, partialStartOffset, partialEndOffset));
 					}
 				}
 				else
 				{
 					outText.PartialStartOffset = 0;
 					outText.PartialEndOffset = 0;
-					outText.Text = (Java.Lang.ICharSequence)EditableFactory.Instance.NewEditable("");
+					outText.Text = EditableFactory.Instance.NewEditable("");
 				}
 
 
