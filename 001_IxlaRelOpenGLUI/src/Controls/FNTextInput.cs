@@ -857,7 +857,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 								selChange |= ClearSelected();
 
 							// Move the caret back one character
-							if (!((object)caret.Block == (object)blocks.First && caret.Line == 0 && caret.Index == 0))
+							if (!(caret.Block == blocks.First && caret.Line == 0 && caret.Index == 0))
 							{
 								if (input.Modifiers == FNKeyModifiers.Shift && !AnySelected)
 									selStart = caret;
@@ -922,7 +922,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 							// Move the caret forward one character
 							// But not past the end
-							if (!((object)caret.Block == (object)blocks.Last && caret.Line == caret.Block.NumLines - 1 && caret.Index == caret.Block.GetLineLength(caret.Line)))
+							if (!(caret.Block == blocks.Last && caret.Line == caret.Block.NumLines - 1 && caret.Index == caret.Block.GetLineLength(caret.Line)))
 							{
 								if (input.Modifiers == FNKeyModifiers.Shift && !AnySelected)
 									selStart = caret;
@@ -960,7 +960,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 								selChange |= ClearSelected();
 
 							// Move the insertion point to the previous row
-							if (!((object)caret.Block == (object)blocks.First && caret.Line == 0))
+							if (!(caret.Block == blocks.First && caret.Line == 0))
 							{
 								// Find the x position
 								Point loc = caret.Block.GetLocation(caret.Line, caret.Index);
@@ -1003,7 +1003,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 								selChange |= ClearSelected();
 
 							// Move the insertion point to the next row
-							if (!((object)caret.Block == blocks.Last && caret.Line == caret.Block.NumLines - 1))
+							if (!(caret.Block == blocks.Last && caret.Line == caret.Block.NumLines - 1))
 							{
 								// Find the x position
 								Point loc = caret.Block.GetLocation(caret.Line, caret.Index);
