@@ -72,7 +72,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// Number keyboards get the signed flag only for SignedInt. Text keyboards always
 				// have suggestions turned off. Masking picks the password variation in either
 				// class.
-				InputTypes type = 0;
+				InputTypes type;
 				bool password = (parms != null && parms.PasswordChar != FNTextBlock.NoPasswordChar);
 				switch (keyboardType)
 				{
@@ -759,14 +759,14 @@ namespace IxlaRel.OpenGL.UI.Controls
 				if(((editableTextString.Length > 1) || (editableTextString != "-"))
 				   && (inputType == FNTextInputType.SignedInt))
 				{
-					int intValue = 0;
+					int intValue;
 					resetText = Int32.TryParse(editableTextString, out intValue) == false;
 				}
 			}
 
 			if(((editableTextString.Length > 0) && (inputType == FNTextInputType.UnsignedInt)))
 			{
-				uint uintValue = 0;
+				uint uintValue;
 				resetText = UInt32.TryParse(editableTextString, out uintValue) == false;
 			}
 
