@@ -543,7 +543,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 		public bool ExtractText(ExtractedTextRequest request, ExtractedText outText)
 		{
-			return ExtractTextInternal(request, -1, -1, -1, outText);
+			return ExtractTextInternal(request, EXTRACT_UNKNOWN, EXTRACT_UNKNOWN, -1, outText);
 		}
 
 		private bool ExtractTextInternal(ExtractedTextRequest request, int partialStartOffset, int partialEndOffset, int delta, ExtractedText outText)
