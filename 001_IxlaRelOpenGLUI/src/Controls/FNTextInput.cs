@@ -1157,14 +1157,14 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 					// True when focus actually changes; it must be read before base.HasFocus is
 					// assigned.
-					bool cachedHasFocus = (value != HasFocus);
+					bool focusChanging = (value != HasFocus);
 					base.HasFocus = value;
 					// On touch screens losing focus leaves Editing as it is; gaining focus always
 					// starts editing.
 					if (!canvas.IsTouchScreen || value)
 						Editing = value;
 					CaretRect.Blink = Editing;
-					if (cachedHasFocus && AnySelected)
+					if (focusChanging && AnySelected)
 					{
 						SetNeedsRefresh();
 					}
