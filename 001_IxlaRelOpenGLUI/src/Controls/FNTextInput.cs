@@ -1133,13 +1133,13 @@ namespace IxlaRel.OpenGL.UI.Controls
 				else
 				{
 					// Look for the hint string
-					bool changeCBVisibility = false;
-					// When an empty field with a hint loses focus, the hint is shown unless the
-					// anchor controller reports a change in copy/paste visibility.
+					bool anchorOrMenuTouched = false;
+					// When an empty field with a hint loses focus, the hint is shown unless an
+					// anchor or the copy/paste menu is being touched.
 					if (base.HasFocus && !value)
 					{
 						if (String.IsNullOrEmpty(Text) && !String.IsNullOrEmpty(hint))
-							changeCBVisibility = canvas.SoftInput.CaretAnchorController.UpdateCopyPasteVisibility();
+							anchorOrMenuTouched = canvas.SoftInput.CaretAnchorController.UpdateCopyPasteVisibility();
 					}
 
 					// Keep track
@@ -1150,7 +1150,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 						CaretRect.Color = TextColor;
 						AdjustCaret();
 					}
-					else if (base.HasFocus && !value && !String.IsNullOrEmpty(hint) && (String.IsNullOrEmpty(Text) != changeCBVisibility))
+					else if (base.HasFocus && !value && !String.IsNullOrEmpty(hint) && (String.IsNullOrEmpty(Text) != anchorOrMenuTouched))
 						ShowHint();
 					if (!value)
 						SetClearTextCharacterIndex(-1);
