@@ -72,7 +72,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 				// Number keyboards get the signed flag only for SignedInt. Text keyboards always
 				// have suggestions turned off. Masking picks the password variation in either
 				// class.
-				InputTypes type = 0;
+				InputTypes type;
 				bool password = (parms != null && parms.PasswordChar != FNTextBlock.NoPasswordChar);
 				switch (keyboardType)
 				{
@@ -243,7 +243,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 					(newSelStart != Selection.GetSelectionStart(editableText) ||
 						newSelEnd != Selection.GetSelectionEnd(editableText)))
 				{
-					Selection.SetSelection(editableText as ISpannable, selStart, newSelEnd);
+					Selection.SetSelection(editableText, selStart, newSelEnd);
 					result = true;
 				}
 			}
@@ -251,10 +251,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 			{
 				// Deselect. Remove the selection.
 				if (CaretIndex > editableText.Length())
-					Selection.RemoveSelection(editableText as ISpannable);
+					Selection.RemoveSelection(editableText);
 				else if (CaretIndex != Selection.GetSelectionStart(editableText))
 				{
-					Selection.SetSelection(editableText as ISpannable, CaretIndex);
+					Selection.SetSelection(editableText, CaretIndex);
 					result = true;
 				}
 			}
@@ -291,7 +291,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 						// together with a newline.
 						if (!didFirst)
 						{
-							Selection.SetSelection(editableText as ISpannable, max);
+							Selection.SetSelection(editableText, max);
 							editableText.Replace(min, max, pasteAsString);
 							didFirst = true;
 						}
@@ -340,7 +340,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 			switch (id)
 			{
 				case ID_SELECT_ALL:
-					Selection.SetSelection(editableText as ISpannable, 0, editableText.Length());
+					Selection.SetSelection(editableText, 0, editableText.Length());
 					break;
 				case ID_PASTE:
 					Paste(min, max);
@@ -543,7 +543,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 		public bool ExtractText(ExtractedTextRequest request, ExtractedText outText)
 		{
-			return ExtractTextInternal(request, -1, -1, -1, outText);
+			return ExtractTextInternal(request, EXTRACT_UNKNOWN, EXTRACT_UNKNOWN, -1, outText);
 		}
 
 		private bool ExtractTextInternal(ExtractedTextRequest request, int partialStartOffset, int partialEndOffset, int delta, ExtractedText outText)
@@ -606,14 +606,14 @@ namespace IxlaRel.OpenGL.UI.Controls
 					}
 					else
 					{
-						outText.Text = (Java.Lang.ICharSequence)EditableFactory.Instance.NewEditable(TextUtils.Substring(content, partialStartOffset, partialEndOffset));
+						outText.Text = EditableFactory.Instance.NewEditable(TextUtils.Substring(content, partialStartOffset, partialEndOffset));
 					}
 				}
 				else
 				{
 					outText.PartialStartOffset = 0;
 					outText.PartialEndOffset = 0;
-					outText.Text = (Java.Lang.ICharSequence)EditableFactory.Instance.NewEditable("");
+					outText.Text = EditableFactory.Instance.NewEditable("");
 				}
 
 
@@ -759,14 +759,14 @@ namespace IxlaRel.OpenGL.UI.Controls
 				if(((editableTextString.Length > 1) || (editableTextString != "-"))
 				   && (inputType == FNTextInputType.SignedInt))
 				{
-					int intValue = 0;
+					int intValue;
 					resetText = Int32.TryParse(editableTextString, out intValue) == false;
 				}
 			}
 
 			if(((editableTextString.Length > 0) && (inputType == FNTextInputType.UnsignedInt)))
 			{
-				uint uintValue = 0;
+				uint uintValue;
 				resetText = UInt32.TryParse(editableTextString, out uintValue) == false;
 			}
 

@@ -857,7 +857,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 								selChange |= ClearSelected();
 
 							// Move the caret back one character
-							if (!((object)caret.Block == (object)blocks.First && caret.Line == 0 && caret.Index == 0))
+							if (!(caret.Block == blocks.First && caret.Line == 0 && caret.Index == 0))
 							{
 								if (input.Modifiers == FNKeyModifiers.Shift && !AnySelected)
 									selStart = caret;
@@ -922,7 +922,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 							// Move the caret forward one character
 							// But not past the end
-							if (!((object)caret.Block == (object)blocks.Last && caret.Line == caret.Block.NumLines - 1 && caret.Index == caret.Block.GetLineLength(caret.Line)))
+							if (!(caret.Block == blocks.Last && caret.Line == caret.Block.NumLines - 1 && caret.Index == caret.Block.GetLineLength(caret.Line)))
 							{
 								if (input.Modifiers == FNKeyModifiers.Shift && !AnySelected)
 									selStart = caret;
@@ -960,7 +960,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 								selChange |= ClearSelected();
 
 							// Move the insertion point to the previous row
-							if (!((object)caret.Block == (object)blocks.First && caret.Line == 0))
+							if (!(caret.Block == blocks.First && caret.Line == 0))
 							{
 								// Find the x position
 								Point loc = caret.Block.GetLocation(caret.Line, caret.Index);
@@ -1003,7 +1003,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 								selChange |= ClearSelected();
 
 							// Move the insertion point to the next row
-							if (!((object)caret.Block == blocks.Last && caret.Line == caret.Block.NumLines - 1))
+							if (!(caret.Block == blocks.Last && caret.Line == caret.Block.NumLines - 1))
 							{
 								// Find the x position
 								Point loc = caret.Block.GetLocation(caret.Line, caret.Index);
@@ -1133,13 +1133,13 @@ namespace IxlaRel.OpenGL.UI.Controls
 				else
 				{
 					// Look for the hint string
-					bool changeCBVisibility = false;
-					// When an empty field with a hint loses focus, the hint is shown unless the
-					// anchor controller reports a change in copy/paste visibility.
+					bool anchorOrMenuTouched = false;
+					// When an empty field with a hint loses focus, the hint is shown unless an
+					// anchor or the copy/paste menu is being touched.
 					if (base.HasFocus && !value)
 					{
 						if (String.IsNullOrEmpty(Text) && !String.IsNullOrEmpty(hint))
-							changeCBVisibility = canvas.SoftInput.CaretAnchorController.UpdateCopyPasteVisibility();
+							anchorOrMenuTouched = canvas.SoftInput.CaretAnchorController.UpdateCopyPasteVisibility();
 					}
 
 					// Keep track
@@ -1150,21 +1150,21 @@ namespace IxlaRel.OpenGL.UI.Controls
 						CaretRect.Color = TextColor;
 						AdjustCaret();
 					}
-					else if (base.HasFocus && !value && !String.IsNullOrEmpty(hint) && (String.IsNullOrEmpty(Text) != changeCBVisibility))
+					else if (base.HasFocus && !value && !String.IsNullOrEmpty(hint) && (String.IsNullOrEmpty(Text) != anchorOrMenuTouched))
 						ShowHint();
 					if (!value)
 						SetClearTextCharacterIndex(-1);
 
 					// True when focus actually changes; it must be read before base.HasFocus is
 					// assigned.
-					bool cachedHasFocus = (value != HasFocus);
+					bool focusChanging = (value != HasFocus);
 					base.HasFocus = value;
 					// On touch screens losing focus leaves Editing as it is; gaining focus always
 					// starts editing.
 					if (!canvas.IsTouchScreen || value)
 						Editing = value;
 					CaretRect.Blink = Editing;
-					if (cachedHasFocus && AnySelected)
+					if (focusChanging && AnySelected)
 					{
 						SetNeedsRefresh();
 					}
