@@ -280,7 +280,7 @@ namespace IxlaRel.OpenGL.UI.Controls
             var yOrigin = scissor.Y;
             if (canvas != null) 
             {
-                yOrigin = ((GameViewBase)canvas).Size.Height - scissor.Y - scissor.Height;
+                yOrigin = canvas.Size.Height - scissor.Y - scissor.Height;
             }
             var scissorAdj = new Rectangle(scissor.X, yOrigin, scissor.Width, scissor.Height);
             GL.Scissor(scissorAdj.X, scissorAdj.Y, scissorAdj.Width, scissorAdj.Height);
@@ -1545,7 +1545,7 @@ namespace IxlaRel.OpenGL.UI.Controls
             {
                 if (input.Action == FNInputAction.Wheel)
                 {
-                    Zoom += ((float)input.Delta) * 0.1f / 120.0f;
+                    Zoom += input.Delta * 0.1f / 120.0f;
                     input.Handled = true;
                 }
                 else if (input.Button == FNMouseButton.Right && CanPan)
@@ -1920,7 +1920,7 @@ namespace IxlaRel.OpenGL.UI.Controls
                 }
                 return (Point)canvas.Invoke(getCanvasScreenOrigin, null);
             }
-            return ((GameViewBase)canvas).PointToScreen(((GameViewBase)canvas).Location);
+            return canvas.PointToScreen(canvas.Location);
         }
         private GetCanvasScreenOriginDelegate getCanvasScreenOrigin;
 
