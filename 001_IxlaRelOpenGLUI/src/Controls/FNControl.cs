@@ -1938,7 +1938,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
         internal bool AllAncestorsVisible()
         {
-            bool allVisible = true;
+            bool allVisible;
             var control = this;
             do
             {
