@@ -82,12 +82,12 @@ namespace IxlaRel.OpenGL.UI.Controls
 					}
 
 					// create new arrays based on this text
-					int numRects;
+					int underhang;
 					FNMultiAtlasArrays newArrays = FNMultiAtlasArrays.Create(FNShader.TextShader, BeginMode.Triangles, 64);
 					FNArrays arraysUnderline = null;
 					if (parms.Font.Underline || parms.Font.StrikeThrough)
 						arraysUnderline = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, 64);
-					SizeF newSize = parms.Font.GetArrays(newArrays, arraysUnderline, t, (parms.Enabled ? parms.TextColor : parms.DisabledTextColor), out glyphs, out numRects);
+					SizeF newSize = parms.Font.GetArrays(newArrays, arraysUnderline, t, (parms.Enabled ? parms.TextColor : parms.DisabledTextColor), out glyphs, out underhang);
 
 					// if the wrap type is NONE or ELLIPSIS, size to fit the text
 					if (parms.Wrap == FNWrapType.None || parms.Wrap == FNWrapType.Ellipsis)
@@ -222,15 +222,15 @@ namespace IxlaRel.OpenGL.UI.Controls
 						lineArrays.SetRectColors(parms.SelectedTextColor, (uint)arrayStart, (uint)arrayLength);
 
 						// determine the bounding rect of the selection
-						float x, y, width, height;
-						lineArrays.GetRectVertices(arrayStart, out x, out y, out width, out height);
+						float x, y, x2, y2;
+						lineArrays.GetRectVertices(arrayStart, out x, out y, out x2, out y2);
 						Rectangle r = new Rectangle((int)x, currY, 10, parms.Font.Height);
 						// The rect ends where the next unselected glyph starts, or at the line's
 						// text width when the selection reaches the line end.
 						if (arrayStart + arrayLength < lineArrays.NumRects)
 						{
 							// use the next rect as the width
-							lineArrays.GetRectVertices(arrayStart + arrayLength, out x, out y, out width, out height);
+							lineArrays.GetRectVertices(arrayStart + arrayLength, out x, out y, out x2, out y2);
 							r.Width = (int)x - r.X;
 						}
 						else
@@ -437,8 +437,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 				stringGlyphs.Add(glyphs[start + i]);
 
 			// get the width of the string
-			int numChars;
-			Size stringSize = parms.Font.StringSize(stringGlyphs, out numChars);
+			int underhang;
+			Size stringSize = parms.Font.StringSize(stringGlyphs, out underhang);
 
 			// Left wins when both Left and Right flags are set; centering uses integer halving.
 			return ((parms.Alignment & FNTextAlignment.Left) != 0 ? 0 :
