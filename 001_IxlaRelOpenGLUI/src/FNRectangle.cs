@@ -20,7 +20,7 @@ namespace IxlaRel.OpenGL.UI
 		protected Color topColor;
 		protected Color bottomColor;
 
-		protected FNArrays rectArrays = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, 64);
+		protected FNArrays rectArrays = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, FNArrays.DefaultAllocationIncrement);
 
 		protected bool needsRefresh = true;
 

@@ -83,10 +83,10 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 					// create new arrays based on this text
 					int underhang;
-					FNMultiAtlasArrays newArrays = FNMultiAtlasArrays.Create(FNShader.TextShader, BeginMode.Triangles, 64);
+					FNMultiAtlasArrays newArrays = FNMultiAtlasArrays.Create(FNShader.TextShader, BeginMode.Triangles, FNArrays.DefaultAllocationIncrement);
 					FNArrays arraysUnderline = null;
 					if (parms.Font.Underline || parms.Font.StrikeThrough)
-						arraysUnderline = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, 64);
+						arraysUnderline = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, FNArrays.DefaultAllocationIncrement);
 					SizeF newSize = parms.Font.GetArrays(newArrays, arraysUnderline, t, (parms.Enabled ? parms.TextColor : parms.DisabledTextColor), out glyphs, out underhang);
 
 					// if the wrap type is NONE or ELLIPSIS, size to fit the text
