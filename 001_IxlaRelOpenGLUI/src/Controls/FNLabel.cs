@@ -373,9 +373,9 @@ namespace IxlaRel.OpenGL.UI.Controls
 		    // Only the first block is cut, and maxWidth 0 means no limit.
 		    if (maxWidth != 0 && blocks != null && blocks[0].Width > maxWidth)
 		    {
-			    int overflowWidth = blocks[0].CalculateOverflowTextWidth(maxWidth);
+			    int fitLength = blocks[0].CalculateOverflowTextWidth(maxWidth);
             	// Keeps the characters that fit, then appends the ellipsis.
-            	blocks[0].Text = blocks[0].Text.Substring(0, overflowWidth) + FNRes.Str.Ellipsis;
+            	blocks[0].Text = blocks[0].Text.Substring(0, fitLength) + FNRes.Str.Ellipsis;
 			    Refresh(true);
             }
         }
