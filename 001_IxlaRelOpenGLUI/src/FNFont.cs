@@ -309,7 +309,7 @@ namespace IxlaRel.OpenGL.UI
 			// last FileStream exception propagates.
 			string facenameandpath = Path.ChangeExtension(Path.Combine(fontPath, faceName), "ttf");
 			MemoryStream tmpstm = new MemoryStream();
-			Stream stm = null;
+			Stream stm;
 			try
 			{
 				stm = new FileStream(facenameandpath, FileMode.Open, FileAccess.Read);
@@ -346,7 +346,6 @@ namespace IxlaRel.OpenGL.UI
 				if (File.Exists(Path.Combine(fontPath, AndroidBackUpFontName + ".ttf")) || File.Exists(Path.Combine(fontPath, AndroidBackUpFontName + ".ttc")) || File.Exists(Path.Combine(fontPath, AndroidBackUpFontName + ".otf")))
 				{
 					tmpstm = new MemoryStream();
-					stm = null;
 					facenameandpath = Path.ChangeExtension(Path.Combine(fontPath, AndroidBackUpFontName), "ttf");
 					try
 					{
@@ -382,7 +381,6 @@ namespace IxlaRel.OpenGL.UI
 						if (File.Exists(Path.Combine(fontPath, AndroidJapaneseBackUpFontName + ".ttf")) || File.Exists(Path.Combine(fontPath, AndroidJapaneseBackUpFontName + ".ttc")) || File.Exists(Path.Combine(fontPath, AndroidJapaneseBackUpFontName + ".otf")))
 						{
 							tmpstm = new MemoryStream();
-							stm = null;
 							facenameandpath = Path.ChangeExtension(Path.Combine(fontPath, AndroidJapaneseBackUpFontName), "otf");
 							try
 							{
@@ -712,7 +710,7 @@ namespace IxlaRel.OpenGL.UI
 				offset.X = glyphSlot.bitmap_left;
 
 				// handle bitmap data
-				FNImageAtlasRegion region = null;
+				FNImageAtlasRegion region;
 				if (glyphSlot.bitmap.buffer != IntPtr.Zero && glyphSlot.bitmap.width != 0 && glyphSlot.bitmap.rows != 0)
 				{
 					// For LCD rendering the bitmap width counts bytes, three per pixel, so a
