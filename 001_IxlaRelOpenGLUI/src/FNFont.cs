@@ -715,7 +715,7 @@ namespace IxlaRel.OpenGL.UI
 				{
 					// For LCD rendering the bitmap width counts bytes, three per pixel, so a
 					// 30-byte row makes a 10-pixel-wide region.
-					region = Atlas.CreateRegion((int)(glyphSlot.bitmap.width / Atlas.Depth), (int)glyphSlot.bitmap.rows);
+					region = Atlas.CreateRegion(glyphSlot.bitmap.width / Atlas.Depth, glyphSlot.bitmap.rows);
 					// Upload now, because the second LoadGlyph below overwrites the glyph slot's
 					// bitmap.
 					regionSet = Atlas.SetRegion(region, glyphSlot.bitmap.buffer, glyphSlot.bitmap.pitch);
@@ -734,7 +734,7 @@ namespace IxlaRel.OpenGL.UI
 				whichFace.LoadGlyph(charIndex, flags | FTLoad.RENDER | FTLoad.NO_HINTING);
 
 				// advance is the pen advance, NOT the amount of space rendered!
-				glyph.advance = new SizeF((float)glyphSlot.advance.x / 64.0f, (float)glyphSlot.advance.y / 64.0f);
+				glyph.advance = new SizeF(glyphSlot.advance.x / 64.0f, glyphSlot.advance.y / 64.0f);
 
 				glyph.regionSet = regionSet;
 				glyphs[glyph.unicode] = glyph;
@@ -777,10 +777,10 @@ namespace IxlaRel.OpenGL.UI
 							FTVector kerning;
 							whichFace.GetKerning(cachedindex, charIndex, FTKerningMode.UNFITTED, out kerning);
 							if (kerning.x != 0)
-								glyph.kernings[seconGlyph.unicode] = new FNFontKerning(seconGlyph.unicode, (float)kerning.x / 64.0f);
+								glyph.kernings[seconGlyph.unicode] = new FNFontKerning(seconGlyph.unicode, kerning.x / 64.0f);
 							whichFace.GetKerning(charIndex, cachedindex, FTKerningMode.UNFITTED, out kerning);
 							if (kerning.x != 0)
-								seconGlyph.kernings[glyph.unicode] = new FNFontKerning(glyph.unicode, (float)kerning.x / 64.0f);
+								seconGlyph.kernings[glyph.unicode] = new FNFontKerning(glyph.unicode, kerning.x / 64.0f);
 						}
 					}
 				}
@@ -931,12 +931,12 @@ namespace IxlaRel.OpenGL.UI
 				adv += (prev != null ? glyph.GetKerning(prev.unicode) : 0);
 				// The left edge is rounded to a whole pixel. Kerning is applied before the glyph
 				// and its advance after it.
-				float x0 = (float)(int)Math.Round(adv + glyph.offset.X);
-				float x1 = (float)(int)(x0 + glyph.region.Width);
+				float x0 = (int)Math.Round(adv + glyph.offset.X);
+				float x1 = (int)(x0 + glyph.region.Width);
 				// Bottom is the baseline plus the glyph's rows below it. With Height 20, Underhang
 				// 4, a 12-row region and offset.Y 9, the bottom is 16 + 3 = 19 and the top is 7.
 				float y1 = stringSize.Height - underhang + glyph.region.Height - glyph.offset.Y;
-				float y0 = (float)(int)(y1 - glyph.region.Height);
+				float y0 = (int)(y1 - glyph.region.Height);
 				if (multiAtlasArrays != null)
 					multiAtlasArrays.AddRect(glyph.region.Atlas, x0, y0, x1, y1, glyph.region.TopLeft.X, glyph.region.TopLeft.Y, glyph.region.BottomRight.X, glyph.region.BottomRight.Y, color);
 				else
@@ -962,7 +962,7 @@ namespace IxlaRel.OpenGL.UI
 				if (StrikeThrough)
 				{
 					// Three fifths of the baseline height, truncated: a baseline of 16 gives 9.
-					float y0 = (float)(int)((stringSize.Height - underhang) / 5.0f * 3.0f);
+					float y0 = (int)((stringSize.Height - underhang) / 5.0f * 3.0f);
 					float y1 = y0 + FNCanvas.Scale(1);
 					if (multiAtlasLineArrays != null)
 						multiAtlasLineArrays.AddRect(0, y0, adv, y1, color);
