@@ -405,7 +405,7 @@ namespace IxlaRel.OpenGL.UI
 			++numVertices;
 			++usedVertices;
 			changed = true;
-			return (uint) (numVertices - 1);
+			return numVertices - 1;
 		}
 		
 		public uint AddVertex(float x, float y, byte r, byte g, byte b, byte a)
@@ -465,7 +465,7 @@ namespace IxlaRel.OpenGL.UI
 			++numTexCoords;
 			++usedTexCoords;
 			changed = true;
-			return (uint)(numTexCoords - 1);
+			return numTexCoords - 1;
 		}
 
 		public uint AddRectTexCoords(float x1, float y1, float x2, float y2)
@@ -497,7 +497,7 @@ namespace IxlaRel.OpenGL.UI
 			++numColors;
 			++usedColors;
 			changed = true;
-			return (uint)(numColors - 1);
+			return numColors - 1;
 		}
 		
 		public uint AddColor(Color color)
@@ -548,7 +548,7 @@ namespace IxlaRel.OpenGL.UI
 			++numIndices;
 			++usedIndices;
 			changed = true;
-			return (uint) (numIndices - 1);
+			return numIndices - 1;
 		}
 
 		/// <summary>
@@ -764,7 +764,7 @@ namespace IxlaRel.OpenGL.UI
 				GL.UniformMatrix4(shader.ModelViewMatrixLoc, false, ref modelViewMatrix);
 				// The sampler always reads texture unit 0.
 				if (shader.TextureLoc != -1)
-					GL.Uniform1(shader.TextureLoc, (int)0);
+					GL.Uniform1(shader.TextureLoc, 0);
 
 				// set up for vertex attributes
 				if (numVertices != 0)
