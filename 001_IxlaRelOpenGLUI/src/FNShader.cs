@@ -227,7 +227,7 @@ namespace IxlaRel.OpenGL.UI
             // make sure the canvas has a current context
             if ((canvas != null) && !canvas.IsCurrent)
             {
-                ((GameViewBase)canvas).MakeCurrent();
+                canvas.MakeCurrent();
             }
 
             // delete all our GL stuff
