@@ -381,7 +381,7 @@ namespace IxlaRel.OpenGL.UI
             OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, id);
             // Size is the data size, not the texture size, and the upload starts at the origin; it
             // must fit inside what Allocate configured.
-            OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, size.Width, size.Height, (OpenTK.Graphics.ES20.PixelFormat)PixelFormat, PixelType.UnsignedByte, pData);
+            OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, size.Width, size.Height, PixelFormat, PixelType.UnsignedByte, pData);
             OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, 0);
             loaded = true;
           }
@@ -416,7 +416,7 @@ namespace IxlaRel.OpenGL.UI
           // load the texture data
           IntPtr pData = data;
           OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, id);
-          OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, x, y, width, height, (OpenTK.Graphics.ES20.PixelFormat)PixelFormat, PixelType.UnsignedByte, pData);
+          OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, x, y, width, height, PixelFormat, PixelType.UnsignedByte, pData);
           OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, 0);
           loaded = true;
         }
