@@ -377,11 +377,10 @@ namespace IxlaRel.OpenGL.UI
               canvas.MakeCurrent();
             }
             // load the texture data
-            IntPtr pData = data;
             OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, id);
             // Size is the data size, not the texture size, and the upload starts at the origin; it
             // must fit inside what Allocate configured.
-            OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, size.Width, size.Height, PixelFormat, PixelType.UnsignedByte, pData);
+            OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, size.Width, size.Height, PixelFormat, PixelType.UnsignedByte, data);
             OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, 0);
             loaded = true;
           }
@@ -414,9 +413,8 @@ namespace IxlaRel.OpenGL.UI
             canvas.MakeCurrent();
           }
           // load the texture data
-          IntPtr pData = data;
           OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, id);
-          OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, x, y, width, height, PixelFormat, PixelType.UnsignedByte, pData);
+          OpenTK.Graphics.ES20.GL.TexSubImage2D(TextureTarget.Texture2D, 0, x, y, width, height, PixelFormat, PixelType.UnsignedByte, data);
           OpenTK.Graphics.ES20.GL.BindTexture(TextureTarget.Texture2D, 0);
           loaded = true;
         }
