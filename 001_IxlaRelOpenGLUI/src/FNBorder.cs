@@ -22,7 +22,7 @@ namespace IxlaRel.OpenGL.UI
 		protected int rightWidth;
 		protected int bottomWidth;
 
-		protected FNArrays rectArrays = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, 64);
+		protected FNArrays rectArrays = FNArrays.Create(FNShader.ColorShader, BeginMode.Triangles, FNArrays.DefaultAllocationIncrement);
 
 		protected bool needsRefresh = true;
 

@@ -15,7 +15,7 @@ namespace IxlaRel.OpenGL.UI
 		{
 		private List<IFNImageAtlas> rectAtlas = new List<IFNImageAtlas>();
 
-		public static new FNMultiAtlasArrays Create(FNArraysShader shader, BeginMode drawMode = BeginMode.Triangles, int allocInc = 64)
+		public static new FNMultiAtlasArrays Create(FNArraysShader shader, BeginMode drawMode = BeginMode.Triangles, int allocInc = DefaultAllocationIncrement)
 			{
 			OpenArraysManager(null);
 			FNMultiAtlasArrays fnArrays = new FNMultiAtlasArrays(shader, drawMode, allocInc);
@@ -38,7 +38,7 @@ namespace IxlaRel.OpenGL.UI
 			return (fnArrays as FNMultiAtlasArrays);
 			}
 
-		private FNMultiAtlasArrays(FNArraysShader shader, BeginMode drawMode = BeginMode.Triangles, int allocInc = 64) :
+		private FNMultiAtlasArrays(FNArraysShader shader, BeginMode drawMode = BeginMode.Triangles, int allocInc = DefaultAllocationIncrement) :
 			base(shader, drawMode, allocInc)
 			{
 			}
