@@ -49,7 +49,7 @@ namespace IxlaRel.OpenGL.UI.Controls
 
 					// Layout the underline
 					int charIndex = quickAccessCharIndex;
-					int lineIndex = 0;
+					int lineIndex;
 					foreach (FNTextBlock block in blocks)
 					{
 						// quickAccessCharIndex is an index into the whole text, so it is reduced
