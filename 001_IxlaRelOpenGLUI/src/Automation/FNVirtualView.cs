@@ -159,7 +159,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 			// Setting the params again makes Android lay out the view; the canvas is then raised
 			// above its mirror views.
 			virtualView.LayoutParameters = layoutParams;
-			((View)control.Canvas).BringToFront();
+			control.Canvas.BringToFront();
 		}
 
 		public string ClassName
