@@ -45,7 +45,7 @@ namespace IxlaRel.OpenGL.UI.Automation
 		{
 			// IsAttachedToWindow exists only from API level 19 on, so older versions always take
 			// the branch.
-			if ((int)Build.VERSION.SdkInt >= 19 ? view.IsAttachedToWindow : true) 
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat ? view.IsAttachedToWindow : true) 
 			{
 				// Node info is filled on the canvas thread; if the control is gone the empty fail
 				// action leaves the node untouched.
