@@ -86,21 +86,21 @@ namespace IxlaRel.OpenGL.UI.Automation
 		{
 			var min = sliderControl.MinPosition;
 			var max = sliderControl.MaxPosition;
-			var currentScrollPosition = sliderView.Progress;
+			var currentSeekPosition = sliderView.Progress;
 
 			switch (sliderType)
 			{
 				case SliderType.HorizontalLTR:
 				case SliderType.VerticalDTU:
 					// With min 10, max 30 and progress 25 this gives 10 + 20 * 0.25 = 15.
-					return min + ((max - min) * (currentScrollPosition * 0.01f));
+					return min + ((max - min) * (currentSeekPosition * 0.01f));
 				case SliderType.HorizontalRTL:
 				case SliderType.VerticalUTD:
 					// Reversed range: with min 30, max 10 and progress 25 this gives 10 - (-20 *
 					// 0.25) = 15.
-					return max - ((max - min) * (currentScrollPosition * 0.01f));
+					return max - ((max - min) * (currentSeekPosition * 0.01f));
 				default:
-					return min + ((max - min) * (currentScrollPosition * 0.01f));
+					return min + ((max - min) * (currentSeekPosition * 0.01f));
 			}
 		}
 
