@@ -715,7 +715,7 @@ namespace IxlaRel.OpenGL.UI
 				{
 					// For LCD rendering the bitmap width counts bytes, three per pixel, so a
 					// 30-byte row makes a 10-pixel-wide region.
-					region = Atlas.CreateRegion(glyphSlot.bitmap.width / Atlas.Depth, glyphSlot.bitmap.rows);
+					region = Atlas.CreateRegion((int)(glyphSlot.bitmap.width / Atlas.Depth), (int)glyphSlot.bitmap.rows);
 					// Upload now, because the second LoadGlyph below overwrites the glyph slot's
 					// bitmap.
 					regionSet = Atlas.SetRegion(region, glyphSlot.bitmap.buffer, glyphSlot.bitmap.pitch);

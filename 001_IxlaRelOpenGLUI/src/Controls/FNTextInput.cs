@@ -1750,8 +1750,8 @@ namespace IxlaRel.OpenGL.UI.Controls
 			{
 				// Only the first block is used. The overflow text is the prefix that fits
 				// BlockWidth followed by the ellipsis string.
-				int textWidth = blocks[0].CalculateOverflowTextWidth(BlockWidth);
-				overflowBlocks[0].Text = blocks[0].Text.Substring(0, textWidth) + FNRes.Str.Ellipsis;
+				int fitLength = blocks[0].CalculateOverflowTextWidth(BlockWidth);
+				overflowBlocks[0].Text = blocks[0].Text.Substring(0, fitLength) + FNRes.Str.Ellipsis;
 			}
 		}
 
