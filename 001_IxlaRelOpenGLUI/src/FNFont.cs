@@ -62,7 +62,7 @@ namespace IxlaRel.OpenGL.UI
 		protected int RefCount { get { return refCount; } }
 		DateTime lastReferencedTime = DateTime.UtcNow;
 		int refCount = 1;
-		public bool FNFontKerning { get; set; } = true;
+		public bool Kerning { get; set; } = true;
 		public bool Hinting { get; set; } = true;
 		public bool Filtering { get; set; } = true;
 
