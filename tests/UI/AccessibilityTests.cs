@@ -36,7 +36,6 @@ namespace Tests.UI
 		}
 
 		private static FNCanvas canvas;
-		private static long clock = 5000000;
 
 		/// <summary>
 		/// Runs the steps on the main thread with the automation canvas (made once, in an activity of its
@@ -103,16 +102,6 @@ namespace Tests.UI
 			return nodes;
 		}
 
-		private static void Tap(int x, int y)
-		{
-			long down = clock;
-			canvas.OnTouchEvent(MotionEvent.Obtain(down, clock, MotionEventActions.Down, x, y, 0));
-			clock += 50;
-			canvas.OnTouchEvent(MotionEvent.Obtain(down, clock, MotionEventActions.Up, x, y, 0));
-			clock += 1000;
-			App.Pump(400);
-		}
-
 		private static Rectangle Bounds(AccessibilityNodeInfo node)
 		{
 			var r = new Android.Graphics.Rect();
@@ -124,7 +113,7 @@ namespace Tests.UI
 		private static void Tap(AccessibilityNodeInfo node)
 		{
 			Rectangle r = Bounds(node);
-			Tap(r.X + r.Width / 2, r.Y + r.Height / 2);
+			App.Tap(new Point(r.X + r.Width / 2, r.Y + r.Height / 2), canvas);
 		}
 
 		[Fact]
@@ -163,10 +152,9 @@ namespace Tests.UI
 				Assert.Equal(1, edits);
 
 				// keys reach the canvas inside its layout
-				Tap(190, 150);
+				App.Tap(new Point(190, 150), canvas);
 				Assert.True(input.HasFocus);
-				foreach (var action in new[] { KeyEventActions.Down, KeyEventActions.Up })
-					canvas.Activity.DispatchKeyEvent(new KeyEvent(clock, clock, action, Keycode.B, 0, 0));
+				App.Key(Keycode.B, activity: canvas.Activity);
 				Assert.Equal("Adab", input.Text);
 			});
 		}

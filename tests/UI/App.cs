@@ -127,21 +127,21 @@ namespace Tests.UI
 		}
 
 		/// <summary>One touch event at a time of the test clock (ms), which moves on by <paramref name="after"/>.</summary>
-		public static void Touch(MotionEventActions action, float x, float y, int after = 20)
+		public static void Touch(MotionEventActions action, float x, float y, int after = 20, FNCanvas canvas = null)
 		{
 			if (action == MotionEventActions.Down)
 				downTime = clock;
-			Canvas.OnTouchEvent(MotionEvent.Obtain(downTime, clock, action, x, y, 0));
+			(canvas ?? Canvas).OnTouchEvent(MotionEvent.Obtain(downTime, clock, action, x, y, 0));
 			clock += after;
 		}
 
 		private static long downTime;
 
 		/// <summary>A tap, then long enough for the single tap to be confirmed.</summary>
-		public static void Tap(Point p)
+		public static void Tap(Point p, FNCanvas canvas = null)
 		{
-			Touch(MotionEventActions.Down, p.X, p.Y, 50);
-			Touch(MotionEventActions.Up, p.X, p.Y, 1000);
+			Touch(MotionEventActions.Down, p.X, p.Y, 50, canvas);
+			Touch(MotionEventActions.Up, p.X, p.Y, 1000, canvas);
 			Pump(400);
 		}
 
@@ -155,11 +155,11 @@ namespace Tests.UI
 				Touch(MotionEventActions.Up, to.X, to.Y, 1000);
 		}
 
-		/// <summary>Presses and releases a key in the activity as the window would.</summary>
-		public static void Key(Keycode code, MetaKeyStates meta = 0)
+		/// <summary>Presses and releases a key in the activity (the example's by default) as the window would.</summary>
+		public static void Key(Keycode code, MetaKeyStates meta = 0, Android.App.Activity activity = null)
 		{
-			Activity.DispatchKeyEvent(new KeyEvent(clock, clock, KeyEventActions.Down, code, 0, meta));
-			Activity.DispatchKeyEvent(new KeyEvent(clock, clock + 10, KeyEventActions.Up, code, 0, meta));
+			(activity ?? Activity).DispatchKeyEvent(new KeyEvent(clock, clock, KeyEventActions.Down, code, 0, meta));
+			(activity ?? Activity).DispatchKeyEvent(new KeyEvent(clock, clock + 10, KeyEventActions.Up, code, 0, meta));
 			clock += 20;
 		}
 
